@@ -1,0 +1,188 @@
+using System;
+using System.Collections.Generic;
+
+namespace ZenteRio.Emails
+{
+    /// <summary>
+    /// Class for handling all email functions REST API
+    /// </summary>
+    public partial class Emails
+    {
+        /// <summary>
+        /// Creates and Sends an email. If the email has a schedule start date the email will be scheduled to send at the specified date and time.
+        /// </summary>
+        /// <returns>JSON containing the messages ID and hash.</returns>
+        public string CreateEmail()
+        {
+            if (string.IsNullOrEmpty(URL))
+                return "URL Required.";
+            // The suffix is appended before the credential check, so a failed check below still
+            // leaves URL changed, and a second call appends "/api/.../emails" again.
+            URL += "/api/" + Version + "/emails";
+            if (Username == "" || Password == "")
+                return "Username and Password are required.";
+            // A missing list ID is reported through ReturnData and TransactionStatus as well as
+            // the return string, so callers reading either see the failure.
+            if (string.IsNullOrEmpty(ListIDs))
+            {
+                Emails E = new Emails();
+                ReturnData = new List<Emails>();
+                TransactionStatus = "At least one list ID must be supplied";
+                E.TransactionStatus = "At least one list ID must be supplied";
+                ReturnData.Add(E);
+                return "Error occurred";
+            }
+
+            Dictionary<string, object> Data = new Dictionary<string, object>();
+            if (!string.IsNullOrEmpty(ListIDs))
+                Data.Add("list_ids", ListIDs);
+            if (!string.IsNullOrEmpty(MessageCampaignName))
+                Data.Add("campaign_name", MessageCampaignName);
+            if (!string.IsNullOrEmpty(MessageSubject))
+                Data.Add("subject", MessageSubject);
+            if (!string.IsNullOrEmpty(MessageFromEmail))
+                Data.Add("from_email", MessageFromEmail);
+            if (!string.IsNullOrEmpty(MessageFromName))
+                Data.Add("message_from_name", MessageFromName);
+            if (!string.IsNullOrEmpty(MessageReplyEmail))
+                Data.Add("message_reply_email", MessageReplyEmail);
+            if (!string.IsNullOrEmpty(HTMLOriginal))
+                Data.Add("html_original", HTMLOriginal);
+            if (!string.IsNullOrEmpty(TextOriginal))
+                Data.Add("text_prepared", TextOriginal);
+            // Yes/no and enum options are sent only when set away from NotSpecified or Empty,
+            // leaving the service's defaults in place for the rest.
+            if (FetchHTMLFromURL != YesNoValue.NotSpecified)
+                Data.Add("message_is_html_fetch_from_url", FetchHTMLFromURL);
+            if (!string.IsNullOrEmpty(FetchHTMLURLAddress))
+                Data.Add("message_html_fetch_url", FetchHTMLURLAddress);
+            if (FetchHTMLURLWhenValue != FetchHTMLURLWhen.Empty)
+                Data.Add("message_html_fetch_when", FetchHTMLURLWhenValue);
+            if (FetchTextFromURL != YesNoValue.NotSpecified)
+                Data.Add("message_is_text_fetch_from_url",FetchTextFromURL);
+            if (!string.IsNullOrEmpty(FetchTextURLAddress))
+                Data.Add("message_text_fetch_url", FetchTextURLAddress);
+            if (FetchTextURLWhenValue != FetchTextURLWhen.Empty)
+                Data.Add("message_text_fetch_when", FetchTextURLWhenValue);
+            if (MessageIsCopyText != YesNoValue.NotSpecified)
+                Data.Add("is_copy_text_auto", MessageIsCopyText);
+            // Values of -1 or lower mean no filter or template, so only non-negative IDs are sent.
+            if (MessageFilterId > -1)
+                Data.Add("message_filter_id", MessageFilterId);
+            if (MessageTemplateID > -1)
+                Data.Add("message_template_id", MessageTemplateID);
+            if (MessageIsSendScheduled != YesNoValue.NotSpecified)
+                Data.Add("message_is_send_scheduled", MessageIsSendScheduled);
+            // The schedule date is sent whenever it is non-null, independent of whether
+            // MessageIsSendScheduled is set.
+            if (SendScheduleDate != null)
+                Data.Add("send_schedule_date", SendScheduleDate);
+            if (MessageSendScheduleValue != MessageSendSchedule.NotSpecified)
+                Data.Add("message_send_schedule_recurrence", MessageSendScheduleValue);
+            if (MessageApprovalRequired != YesNoValue.NotSpecified)
+                Data.Add("message_approval_required", MessageApprovalRequired);
+            if (!string.IsNullOrEmpty(MessageApprovalName))
+                Data.Add("message_approval_name", MessageApprovalName);
+            if (!string.IsNullOrEmpty(MessageApprovalEmail))
+                Data.Add("message_approval_email", MessageApprovalEmail);
+            if (InlineCss != YesNoValue.NotSpecified)
+                Data.Add("inline_css", InlineCss);
+            if (MessagesEmbedImages != YesNoValue.NotSpecified)
+                Data.Add("embed_images", MessagesEmbedImages);
+            if (TrackLinks != YesNoValue.NotSpecified)
+                Data.Add("message_track_links", TrackLinks);
+            if (MessagesTrackReads != YesNoValue.NotSpecified)
+                Data.Add("message_track_reads", MessagesTrackReads);
+            if (MessagesInsertUnsubscribeLinks != YesNoValue.NotSpecified)
+                Data.Add("message_insert_unsubscribe_link", MessagesInsertUnsubscribeLinks);
+            if (MessagesCanSpamFooter != YesNoValue.NotSpecified)
+                Data.Add("message_can_spam_footer", MessagesCanSpamFooter);
+            if (MessagesIncludeAnalytics != YesNoValue.NotSpecified)
+                Data.Add("message_include_analytics", MessagesIncludeAnalytics);
+            if (MessagePriorityValue != MessagePriority.NotSpecified)
+                Data.Add("message_priority", MessagePriorityValue);
+            if (!string.IsNullOrEmpty(MessageCharacterSet))
+                Data.Add("message_character_set", MessageCharacterSet);
+            if (MessageEncodingValue != MessageEncodingValues.NotSpecified)
+                Data.Add("message_encoding", MessageEncodingValue);
+            int i = 0;
+            // Attachment indices count only files added so far, so entries are numbered files[0],
+            // files[1], ... with no gaps; any unreadable file aborts the whole send before
+            // anything is posted.
+            foreach (KeyValuePair<string, string> a in Attachments)
+            {
+                try
+                {
+                    Byte[] fileBytes = System.IO.File.ReadAllBytes(a.Value);
+                    string _64base = Convert.ToBase64String(fileBytes);
+                    System.IO.FileInfo fi = new System.IO.FileInfo(a.Value);
+                    // The sent filename is the dictionary key plus the source file's extension,
+                    // e.g. key "report" with path "C:\a\q1.pdf" becomes "report.pdf".
+                    Data.Add("files[" + i + "][filename]", a.Key + fi.Extension);
+                    Data.Add("files[" + i + "][content]", _64base);
+                    i += 1;
+                }
+                catch
+                {
+                    Emails E = new Emails();
+                    ReturnData = new List<Emails>();
+                    E.TransactionStatus = "Error";
+                    E.TransactionStatusAdditional = "An error occurred, please check that all the files exist, and security settings are correct.";
+                    ReturnData.Add(E);
+                    return "An error occurred, please check that all the files exist, and security settings are correct.";
+                }
+            }
+
+            // The REST helper exposes its outcome through the static RESTStatus, which must be
+            // read right after this call before another request replaces it.
+            string JSON = Services.REST.Post(URL, Username, Password, Data, "JSON");
+            TransactionStatus = Services.REST.RESTStatus;
+            Emails ee = new Emails();
+            ReturnData = new List<Emails>();
+            if (TransactionStatus == "OK")
+            {
+                // The reply body is parsed only when the transport status is "OK"; otherwise
+                // ReturnData stays an empty list and the raw reply is still returned.
+                dynamic data = Newtonsoft.Json.JsonConvert.DeserializeObject(JSON);
+                // An "OK" status can still carry an error body; reading data.item throws when it
+                // is absent, which moves control to the error branch.
+                try
+                {
+                    ee.MessageID = data.item.id;
+                    ee.Hash = data.item.hash;
+                    ee.MessageTypes = data.item.type;
+                    ee.MessageSubject = data.item.subject;
+                    ee.MessageFromEmail = data.item.from_email;
+                    ee.MessageReplyEmail = data.item.reply_email;
+                    ee.HTMLOriginal = data.item.html_original;
+                    ee.TextOriginal = data.item.text_prepared;
+                    ee.MessageIsCopyText = data.item.is_copy_text_auto;
+                    ee.DateCreated = data.item.create_date;
+                    ee.MessageStatus = data.item.status;
+                    ee.TransactionStatus = "Successful";
+                    ReturnData.Add(ee);
+                }
+                catch
+                {
+                    // If the reply has neither item nor error, this line throws out of the catch
+                    // and the call fails instead of returning.
+                    ee.TransactionStatusCode = data.error.code;
+                    ee.TransactionStatus = data.error.message;
+                    try
+                    {
+                        // The additional error detail is optional in the reply, so its absence is
+                        // ignored rather than discarding the code and message already read.
+                        ee.TransactionStatusAdditional = data.error.additional;
+                    }
+                    catch
+                    {
+                    }
+                    ReturnData.Add(ee);
+                }
+            }
+            // The raw JSON reply is returned in every path that reaches the post, whether or not
+            // it parsed into ReturnData.
+            return JSON;
+        }
+    }
+}

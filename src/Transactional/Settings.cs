@@ -1,0 +1,236 @@
+using System.Collections.Generic;
+
+using Newtonsoft.Json;
+using ZenteRio.Services;
+
+namespace ZenteRio.Transactional
+{
+    /// <summary>
+    /// Holds the credentials and options for one settings request and, after a call, the parsed
+    /// reply in ReturnData with its status fields.
+    /// </summary>
+    public class Settings
+    {
+
+        /// <summary>
+        /// NA marks an option as not set; the create call leaves such options out of the request.
+        /// </summary>
+        public enum YesNoValue
+        {
+            NA,
+            yes,
+            no
+        }
+
+        public enum CallBacksOnBounced
+        {
+            NA,
+            URL,
+            Email,
+            Sender
+        }
+
+
+        private string Version = "2.0";
+        public string URL { get; set; }
+        public string Username { get; set; }
+        public string Password { get; set; }
+        public string TransactionStatus { get; private set; }
+        public string TransactionStatusCode { get; private set; }
+        public string TransactionStatusAdditional { get; private set; }
+        public int? ID { get; set; }
+        public int? CustomerID { get; set; }
+        public List<Settings> ReturnData = new List<Settings>();
+        public YesNoValue CallbacksEnabled = YesNoValue.NA;
+        public string CallbackURL { get; set; }
+        public YesNoValue CallbacksOnSent = YesNoValue.NA;
+        public YesNoValue CallbacksOnFailed = YesNoValue.NA;
+        public YesNoValue CallbacksOnOpen = YesNoValue.NA;
+        public YesNoValue CallbacksOnClick = YesNoValue.NA;
+        public YesNoValue CallbacksBouncedEnabled = YesNoValue.NA;
+        public CallBacksOnBounced CallbacksOnBouncedAction = CallBacksOnBounced.NA;
+        public string CallbacksOnBouncedURL { get; set; }
+        public string CallbacksOInBouncedEmail { get; set; }
+        public YesNoValue TrackOpens = YesNoValue.NA;
+        public YesNoValue TrackLinks = YesNoValue.NA;
+        public YesNoValue GroupBySubject = YesNoValue.NA;
+        public string UsageReport { get; set; }
+        public string Notifications { get; set; }
+        public string CallbacksOnDelivered { get; set; }
+        
+        
+        public string CreateTransactionalSetting()
+        {
+
+            if (!string.IsNullOrEmpty(URL))
+            {
+                // URL is changed in place, so every call appends the path to its current value: a
+                // base of "host" becomes "host/api/2.0/trans_settings" after one call and gets the
+                // path twice after a second call on the same object.
+                URL += "/api/" + Version + "/trans_settings";
+            }
+
+
+            // Returns this message in place of a JSON reply, sends no request, and leaves
+            // ReturnData as it was.
+            if (Username == "" || Password == "")
+            {
+                return "Username and Password are required.";
+            }
+            else
+            {
+                string json = "";
+                Dictionary<string, object> parameters = new Dictionary<string, object>();
+
+                
+                // Options still at NA are never added, so only values the caller set are sent.
+                if (CallbacksEnabled != YesNoValue.NA) { parameters.Add("callbacks_enabled", CallbacksEnabled); }
+                // The callback URL and the two bounced URL and e-mail keys are always sent, with a
+                // null value when unset.
+                parameters.Add("callbacks_url", CallbackURL);
+                if (CallbacksOnSent != YesNoValue.NA) { parameters.Add("callbacks_on_sent", CallbacksOnSent); }
+                if (CallbacksOnFailed != YesNoValue.NA) { parameters.Add("callbacks_on_failed", CallbacksOnFailed); }
+                if (CallbacksOnOpen != YesNoValue.NA) { parameters.Add("callbacks_on_open", CallbacksOnOpen); }
+                if (CallbacksOnClick != YesNoValue.NA) { parameters.Add("callbacks_on_click", CallbacksOnClick); }
+                if (CallbacksBouncedEnabled != YesNoValue.NA) { parameters.Add("callbacks_bounced_enabled", CallbacksBouncedEnabled); }
+                if (CallbacksOnBouncedAction != CallBacksOnBounced.NA) { parameters.Add("callbacks_on_bounced", CallbacksOnBouncedAction); }
+                parameters.Add("callbacks_on_bounced_url", CallbacksOnBouncedURL); 
+                parameters.Add("callbacks_on_bounced_email", CallbacksOInBouncedEmail);
+                if (TrackOpens != YesNoValue.NA) { parameters.Add("track_opens", TrackOpens); }
+                if (TrackLinks != YesNoValue.NA) { parameters.Add("track_links", TrackLinks); }
+                if (GroupBySubject != YesNoValue.NA) { parameters.Add("group_by_subject", GroupBySubject); }
+
+ 
+                json = REST.Post(URL, Username, Password, parameters, "JSON");
+
+                // The reply is read as a dynamic object; a missing member or a value that cannot
+                // convert to the target property type throws at the assignment and lands in the
+                // catch below.
+                dynamic TData = JsonConvert.DeserializeObject(json);
+
+
+                Settings IData = new Settings();
+                // ReturnData is replaced on each call, so after a reply it holds exactly one
+                // entry.
+                ReturnData = new List<Settings>();
+                try
+                {
+                    IData.ID = TData.item.id;
+                    IData.CallbacksEnabled = TData.item.callbacks_enabled;
+                    IData.CallbackURL = TData.item.callbacks_url;
+                    IData.CallbacksOnSent = TData.item.callbacks_on_sent;
+                    IData.CallbacksOnDelivered = TData.item.callbacks_on_delivered;
+                    IData.CallbacksOnFailed = TData.item.callbacks_on_failed;
+                    IData.CallbacksOnOpen = TData.item.callbacks_on_open;
+                    IData.CallbacksOnClick = TData.item.callbacks_on_click;
+                    IData.CallbacksBouncedEnabled = TData.item.callbacks_bounced_enabled;
+                    IData.CallbacksOnBouncedAction = TData.item.callbacks_on_bounced;
+                    IData.CallbacksOnBouncedURL = TData.item.callbacks_onbounced_url;
+                    IData.CallbacksOInBouncedEmail = TData.item.callbacks_on_bounced_email;
+                    IData.TrackOpens = TData.item.track_opens;
+                    IData.TrackLinks = TData.item.track_links;
+                    IData.GroupBySubject = TData.item.group_by_subject;
+                    IData.UsageReport = TData.item.usage_report;
+                    IData.Notifications = TData.item.notifications;
+
+                    // Set only after every field was read; if any read throws, the entry keeps the
+                    // fields read so far and is marked Error instead.
+                    IData.TransactionStatus = "Successful"; 
+                    ReturnData.Add(IData);
+
+
+                }
+                catch
+                {
+
+                    IData.TransactionStatus = "Error"; 
+                    ReturnData.Add(IData);
+                }
+
+
+
+                // The raw reply is returned; the parsed settings are only in ReturnData.
+                return json;
+
+            }
+            
+
+        }
+
+        /// <summary>
+        /// Reads the account's current settings; the reply fields carry a tsetting_ prefix, unlike
+        /// the create reply.
+        /// </summary>
+        public string GetTransactionalSetting()
+        {
+            if (!string.IsNullOrEmpty(URL))
+            {
+                URL += "/api/" + Version + "/trans_settings";
+            }
+
+            if (Username == "" || Password == "")
+            {
+                return "Username and Password are required.";
+            }
+            else
+            {
+                Dictionary<string, object> parameters = new Dictionary<string, object>();
+                // No query parameters are sent; the empty dictionary only fills the argument.
+                string json = REST.Get(URL, Username, Password, "", parameters, "JSON");
+
+                dynamic TData = JsonConvert.DeserializeObject(json);
+
+
+                Settings IData = new Settings();
+                ReturnData = new List<Settings>();
+                try
+                {
+
+                    IData.ID = TData.item.tsetting_id; 
+                    IData.CustomerID = TData.item.tsetting_customer_id;
+                    IData.CallbacksEnabled = TData.item.tsetting_callbacks_enabled;
+                    IData.CallbackURL = TData.item.tsetting_callbacks_url;
+                    IData.CallbacksOnSent = TData.item.tsetting_callbacks_on_sent;
+                    IData.CallbacksOnFailed = TData.item.tsetting_callbacks_on_failed;
+                    IData.CallbacksOnOpen = TData.item.tsetting_callbacks_on_open;
+                    IData.CallbacksOnClick = TData.item.tsetting_callbacks_on_click;
+                    IData.CallbacksBouncedEnabled = TData.item.tsetting_callbacks_bounced_enabled;
+                    IData.CallbacksOnBouncedAction = TData.item.tsetting_callbacks_on_bounced;
+                    IData.CallbacksOnBouncedURL = TData.item.tsetting_callbacks_onbounced_url;
+                    IData.CallbacksOInBouncedEmail = TData.item.tsetting_callbacks_on_bounced_email;
+                    IData.TrackOpens = TData.item.tsetting_track_opens;
+                    IData.TrackLinks = TData.item.tsetting_track_links;
+
+                    IData.TransactionStatus = "Successful";
+
+
+                    ReturnData.Add(IData);
+ 
+
+                }
+                catch
+                {
+                  
+                    // A failed read of the item is followed by a read of the service's error
+                    // object for code, message and additional detail.
+                    try
+                    {
+                        IData.TransactionStatusCode = TData.error.code;
+                        IData.TransactionStatus = TData.error.message;
+                        IData.TransactionStatusAdditional = TData.error.additional;
+
+                        ReturnData.Add(IData);
+                    }
+                    catch {  }
+                }
+
+
+
+                // Returned as received, including for error replies.
+                return json;
+
+            }
+
+        }
+    }
+}
