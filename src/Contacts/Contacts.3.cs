@@ -60,17 +60,17 @@ namespace ZenteRio.Contacts
             {
                 inputVariable.Add("contact_lastname", ContactLastName);
             }
-            // The Undefined member marks an enum as unset. Any other value, including one meaning
+            // The NA member marks an enum as unset. Any other value, including one meaning
             // "none", is sent.
-            if (Status != StatusValues.Undefined)
+            if (Status != Properties.StatusValues.NA)
             {
                 inputVariable.Add("contact_status", Status);
             }
-            if (EmailStatus != EmailStatusValues.Undefined)
+            if (EmailStatus != Properties.EmailStatus.NA)
             {
                 inputVariable.Add("contact_email_status", EmailStatus);
             }
-            if (SMSStatus != SMSStatusValues.Undefined)
+            if (SMSStatus != Properties.SMSStatus.NA)
             {
                 inputVariable.Add("contact_sms_status", SMSStatus);
             }
@@ -124,11 +124,11 @@ namespace ZenteRio.Contacts
             {
                 inputVariable.Add("contact_date_of_birth", ContactDOB);
             }
-            if (Gender != GenderValues.Undefined)
+            if (Gender != Properties.Gender.NA)
             {
                 inputVariable.Add("contact_gender", Gender);
             }
-            if (MaritalStatus != MaritalStatusValues.Undefined)
+            if (MaritalStatus != Properties.MaritalStatus.NA)
             {
                 inputVariable.Add("contact_marital_status", MaritalStatus);
             }

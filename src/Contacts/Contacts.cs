@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 
 namespace ZenteRio.Contacts
@@ -112,6 +113,17 @@ namespace ZenteRio.Contacts
         /// CustomID that is being used for Bridario Get Contact or Update Contact.
         /// </summary>
         public string ContactCustomUniqueID { get; set; }
+
+        private string Version = "2.0";
+
+        public List<Contacts> ReturnData = new List<Contacts>();
+
+        public Properties.StatusValues Status { get; set; }
+        public Properties.EmailStatus EmailStatus { get; set; }
+        public Properties.SMSStatus SMSStatus { get; set; }
+        public Properties.Gender Gender { get; set; }
+        public Properties.MaritalStatus MaritalStatus { get; set; }
+        public Properties.EmailFormat EmailFormat { get; private set; }
 
     }
 }

@@ -50,60 +50,60 @@ namespace ZenteRio.Emails
                 Data.Add("html_original", HTMLOriginal);
             if (!string.IsNullOrEmpty(TextOriginal))
                 Data.Add("text_prepared", TextOriginal);
-            // Yes/no and enum options are sent only when set away from NotSpecified or Empty,
+            // Yes/no and enum options are sent only when set away from NA,
             // leaving the service's defaults in place for the rest.
-            if (FetchHTMLFromURL != YesNoValue.NotSpecified)
+            if (FetchHTMLFromURL != YesNoValue.NA)
                 Data.Add("message_is_html_fetch_from_url", FetchHTMLFromURL);
             if (!string.IsNullOrEmpty(FetchHTMLURLAddress))
                 Data.Add("message_html_fetch_url", FetchHTMLURLAddress);
-            if (FetchHTMLURLWhenValue != FetchHTMLURLWhen.Empty)
+            if (FetchHTMLURLWhenValue != FetchHTMLURLWhen.NA)
                 Data.Add("message_html_fetch_when", FetchHTMLURLWhenValue);
-            if (FetchTextFromURL != YesNoValue.NotSpecified)
+            if (FetchTextFromURL != YesNoValue.NA)
                 Data.Add("message_is_text_fetch_from_url",FetchTextFromURL);
             if (!string.IsNullOrEmpty(FetchTextURLAddress))
                 Data.Add("message_text_fetch_url", FetchTextURLAddress);
-            if (FetchTextURLWhenValue != FetchTextURLWhen.Empty)
+            if (FetchTextURLWhenValue != FetchTextURLWhen.NA)
                 Data.Add("message_text_fetch_when", FetchTextURLWhenValue);
-            if (MessageIsCopyText != YesNoValue.NotSpecified)
+            if (MessageIsCopyText != YesNoValue.NA)
                 Data.Add("is_copy_text_auto", MessageIsCopyText);
             // Values of -1 or lower mean no filter or template, so only non-negative IDs are sent.
             if (MessageFilterId > -1)
                 Data.Add("message_filter_id", MessageFilterId);
             if (MessageTemplateID > -1)
                 Data.Add("message_template_id", MessageTemplateID);
-            if (MessageIsSendScheduled != YesNoValue.NotSpecified)
+            if (MessageIsSendScheduled != YesNoValue.NA)
                 Data.Add("message_is_send_scheduled", MessageIsSendScheduled);
             // The schedule date is sent whenever it is non-null, independent of whether
             // MessageIsSendScheduled is set.
             if (SendScheduleDate != null)
                 Data.Add("send_schedule_date", SendScheduleDate);
-            if (MessageSendScheduleValue != MessageSendSchedule.NotSpecified)
+            if (MessageSendScheduleValue != MessageSendSchedule.NA)
                 Data.Add("message_send_schedule_recurrence", MessageSendScheduleValue);
-            if (MessageApprovalRequired != YesNoValue.NotSpecified)
+            if (MessageApprovalRequired != YesNoValue.NA)
                 Data.Add("message_approval_required", MessageApprovalRequired);
             if (!string.IsNullOrEmpty(MessageApprovalName))
                 Data.Add("message_approval_name", MessageApprovalName);
             if (!string.IsNullOrEmpty(MessageApprovalEmail))
                 Data.Add("message_approval_email", MessageApprovalEmail);
-            if (InlineCss != YesNoValue.NotSpecified)
+            if (InlineCss != YesNoValue.NA)
                 Data.Add("inline_css", InlineCss);
-            if (MessagesEmbedImages != YesNoValue.NotSpecified)
+            if (MessagesEmbedImages != YesNoValue.NA)
                 Data.Add("embed_images", MessagesEmbedImages);
-            if (TrackLinks != YesNoValue.NotSpecified)
+            if (TrackLinks != YesNoValue.NA)
                 Data.Add("message_track_links", TrackLinks);
-            if (MessagesTrackReads != YesNoValue.NotSpecified)
+            if (MessagesTrackReads != YesNoValue.NA)
                 Data.Add("message_track_reads", MessagesTrackReads);
-            if (MessagesInsertUnsubscribeLinks != YesNoValue.NotSpecified)
+            if (MessagesInsertUnsubscribeLinks != YesNoValue.NA)
                 Data.Add("message_insert_unsubscribe_link", MessagesInsertUnsubscribeLinks);
-            if (MessagesCanSpamFooter != YesNoValue.NotSpecified)
+            if (MessagesCanSpamFooter != YesNoValue.NA)
                 Data.Add("message_can_spam_footer", MessagesCanSpamFooter);
-            if (MessagesIncludeAnalytics != YesNoValue.NotSpecified)
+            if (MessagesIncludeAnalytics != YesNoValue.NA)
                 Data.Add("message_include_analytics", MessagesIncludeAnalytics);
-            if (MessagePriorityValue != MessagePriority.NotSpecified)
+            if (MessagePriorityValue != MessagePriority.NA)
                 Data.Add("message_priority", MessagePriorityValue);
             if (!string.IsNullOrEmpty(MessageCharacterSet))
                 Data.Add("message_character_set", MessageCharacterSet);
-            if (MessageEncodingValue != MessageEncodingValues.NotSpecified)
+            if (MessageEncodingValue != MessageEncodingValues.NA)
                 Data.Add("message_encoding", MessageEncodingValue);
             int i = 0;
             // Attachment indices count only files added so far, so entries are numbered files[0],

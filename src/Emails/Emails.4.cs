@@ -78,11 +78,11 @@ namespace ZenteRio.Emails
                     itm.Hash = (string)_jsonData["collection"][i]["data"]["hash"];
 
                     MessageType msgType;
-                    // Enum names are matched against the upper-cased text, so the enum members
-                    // must be upper-case for a match; a missing key makes ToString throw on null,
+                    // Enum names are matched against the lower-cased text, as the enum members
+                    // are lower-case; a missing key makes ToString throw on null,
                     // failing the whole list, while an unknown value just leaves the property at
                     // its default.
-                    if(Enum.TryParse<MessageType>(_jsonData["collection"][i]["data"]["type"].ToString().ToUpper(), out msgType))
+                    if(Enum.TryParse<MessageType>(_jsonData["collection"][i]["data"]["type"].ToString().ToLower(), out msgType))
                     {
                         itm.MessageTypes = msgType;    
                     }      
@@ -96,29 +96,29 @@ namespace ZenteRio.Emails
                     // The NA initialisation is discarded, since TryParse always assigns its out
                     // argument; on failure enumYesNo becomes the enum's default value.
                     YesNoValue enumYesNo = YesNoValue.NA;                    
-                    if(Enum.TryParse<YesNoValue>(_jsonData["collection"][i]["data"]["is_html_fetch_from_url"].ToString().ToUpper(), out enumYesNo))
+                    if(Enum.TryParse<YesNoValue>(_jsonData["collection"][i]["data"]["is_html_fetch_from_url"].ToString().ToLower(), out enumYesNo))
                     {
-                        itm.MessageTypes = msgType;    
+                        itm.FetchHTMLFromURL = enumYesNo;    
                     }
                     itm.FetchHTMLURLAddress = (string)_jsonData["collection"][i]["data"]["html_fetch_url"];
                     FetchHTMLURLWhen enumFetchHTML;
-                    if(Enum.TryParse<FetchHTMLURLWhen>(_jsonData["collection"][i]["data"]["html_fetch_when"].ToString().ToUpper(), out enumFetchHTML))
+                    if(Enum.TryParse<FetchHTMLURLWhen>(_jsonData["collection"][i]["data"]["html_fetch_when"].ToString().ToLower(), out enumFetchHTML))
                     {
                         itm.FetchHTMLURLWhenValue = enumFetchHTML;    
                     }
                     enumYesNo = YesNoValue.NA;
-                    if(Enum.TryParse<YesNoValue>(_jsonData["collection"][i]["data"]["is_text_fetch_from_url"].ToString().ToUpper(), out enumYesNo))
+                    if(Enum.TryParse<YesNoValue>(_jsonData["collection"][i]["data"]["is_text_fetch_from_url"].ToString().ToLower(), out enumYesNo))
                     {
                         itm.FetchTextFromURL = enumYesNo;    
                     }
                     itm.FetchTextURLAddress = (string)_jsonData["collection"][i]["data"]["text_fetch_url"];
                     FetchTextURLWhen enumFetchTextURLWhen;
-                    if(Enum.TryParse<FetchTextURLWhen>(_jsonData["collection"][i]["data"]["html_fetch_when"].ToString().ToUpper(), out enumFetchTextURLWhen))
+                    if(Enum.TryParse<FetchTextURLWhen>(_jsonData["collection"][i]["data"]["text_fetch_when"].ToString().ToLower(), out enumFetchTextURLWhen))
                     {
                         itm.FetchTextURLWhenValue = enumFetchTextURLWhen;    
                     }
                     enumYesNo = YesNoValue.NA;
-                    if(Enum.TryParse<YesNoValue>(_jsonData["collection"][i]["data"]["is_copy_text_auto"].ToString().ToUpper(), out enumYesNo))
+                    if(Enum.TryParse<YesNoValue>(_jsonData["collection"][i]["data"]["is_copy_text_auto"].ToString().ToLower(), out enumYesNo))
                     {
                         itm.MessageIsCopyText = enumYesNo;    
                     }
@@ -129,13 +129,13 @@ namespace ZenteRio.Emails
                     // outside the int range makes the cast throw.
                     itm.DateCreated = (int?)_jsonData["collection"][i]["data"]["create_date"];
                     enumYesNo = YesNoValue.NA;
-                    if(Enum.TryParse<YesNoValue>(_jsonData["collection"][i]["data"]["is_copy_text_auto"].ToString().ToUpper(), out enumYesNo))
+                    if(Enum.TryParse<YesNoValue>(_jsonData["collection"][i]["data"]["is_scheduled"].ToString().ToLower(), out enumYesNo))
                     {
                         itm.MessageIsSendScheduled = enumYesNo;    
                     }
                     itm.SendScheduleDate = (int?)_jsonData["collection"][i]["data"]["send_schedule_date"];
                     MessageSendSchedule enumSchedule;
-                    if(Enum.TryParse<MessageSendSchedule>(_jsonData["collection"][i]["data"]["scheduled_recurrence"].ToString().ToUpper(), out enumSchedule))
+                    if(Enum.TryParse<MessageSendSchedule>(_jsonData["collection"][i]["data"]["scheduled_recurrence"].ToString().ToLower(), out enumSchedule))
                     {
                         itm.MessageSendScheduleValue = enumSchedule;    
                     }
@@ -143,41 +143,41 @@ namespace ZenteRio.Emails
                     // value read above with send_date.
                     itm.SendScheduleDate = (int?)_jsonData["collection"][i]["data"]["send_date"];
                     enumYesNo = YesNoValue.NA;
-                    if(Enum.TryParse<YesNoValue>(_jsonData["collection"][i]["data"]["approval_required"].ToString().ToUpper(), out enumYesNo))
+                    if(Enum.TryParse<YesNoValue>(_jsonData["collection"][i]["data"]["approval_required"].ToString().ToLower(), out enumYesNo))
                     {
                         itm.MessageApprovalRequired = enumYesNo;    
                     }
                     itm.ApprovalRequestDate = (int?)_jsonData["collection"][i]["data"]["approval_request_date"];
                     itm.MessageApprovalName = (string)_jsonData["collection"][i]["data"]["approval_name"];
                     itm.MessageApprovalEmail = (string)_jsonData["collection"][i]["data"]["approval_email"];
-                    itm.ApprovalDate = (int?)_jsonData["collection"][i]["data"]["approved_date"];
+                    itm.ApprovalDate = (int?)_jsonData["collection"][i]["data"]["approval_date"];
                     enumYesNo = YesNoValue.NA;
-                    if(Enum.TryParse<YesNoValue>(_jsonData["collection"][i]["data"]["inline_css"].ToString().ToUpper(), out enumYesNo))
+                    if(Enum.TryParse<YesNoValue>(_jsonData["collection"][i]["data"]["inline_css"].ToString().ToLower(), out enumYesNo))
                     {
                         itm.InlineCss = enumYesNo;    
                     }
                     enumYesNo = YesNoValue.NA;
-                    if(Enum.TryParse<YesNoValue>(_jsonData["collection"][i]["data"]["embed_images"].ToString().ToUpper(), out enumYesNo))
+                    if(Enum.TryParse<YesNoValue>(_jsonData["collection"][i]["data"]["embed_images"].ToString().ToLower(), out enumYesNo))
                     {
-                        itm.InlineCss = enumYesNo;    
+                        itm.MessagesEmbedImages = enumYesNo;    
                     }
                     enumYesNo = YesNoValue.NA;
-                    if(Enum.TryParse<YesNoValue>(_jsonData["collection"][i]["data"]["track_links"].ToString().ToUpper(), out enumYesNo))
+                    if(Enum.TryParse<YesNoValue>(_jsonData["collection"][i]["data"]["track_links"].ToString().ToLower(), out enumYesNo))
                     {
                         itm.TrackLinks = enumYesNo;    
                     }
                     enumYesNo = YesNoValue.NA;
-                    if(Enum.TryParse<YesNoValue>(_jsonData["collection"][i]["data"]["track_reads"].ToString().ToUpper(), out enumYesNo))
+                    if(Enum.TryParse<YesNoValue>(_jsonData["collection"][i]["data"]["track_reads"].ToString().ToLower(), out enumYesNo))
                     {
                         itm.MessagesTrackReads = enumYesNo;    
                     }
                     enumYesNo = YesNoValue.NA;
-                    if(Enum.TryParse<YesNoValue>(_jsonData["collection"][i]["data"]["insert_unsubscribe_link"].ToString().ToUpper(), out enumYesNo))
+                    if(Enum.TryParse<YesNoValue>(_jsonData["collection"][i]["data"]["insert_unsubscribe_link"].ToString().ToLower(), out enumYesNo))
                     {
                         itm.MessagesInsertUnsubscribeLinks = enumYesNo;    
                     }
                     enumYesNo = YesNoValue.NA;
-                    if(Enum.TryParse<YesNoValue>(_jsonData["collection"][i]["data"]["include_analytics"].ToString().ToUpper(), out enumYesNo))
+                    if(Enum.TryParse<YesNoValue>(_jsonData["collection"][i]["data"]["include_analytics"].ToString().ToLower(), out enumYesNo))
                     {
                         itm.MessagesIncludeAnalytics = enumYesNo;    
                     }
@@ -206,12 +206,12 @@ namespace ZenteRio.Emails
                     // A fractional spam score in the JSON is converted to an int by this cast.
                     itm.SpamDisplayScore = (int?)_jsonData["collection"][i]["data"]["spam_display_score"];
                     MessageStatusValues enumMessageStatus;
-                    if(Enum.TryParse<MessageStatusValues>(_jsonData["collection"][i]["data"]["status"].ToString().ToUpper(), out enumMessageStatus))
+                    if(Enum.TryParse<MessageStatusValues>(_jsonData["collection"][i]["data"]["status"].ToString().ToLower(), out enumMessageStatus))
                     {
                         itm.MessageStatusValue = enumMessageStatus;    
                     }
                     MessagePriority enumMessagePriority;
-                    if(Enum.TryParse<MessagePriority>(_jsonData["collection"][i]["data"]["priority"].ToString().ToUpper(), out enumMessagePriority))
+                    if(Enum.TryParse<MessagePriority>(_jsonData["collection"][i]["data"]["priority"].ToString().ToLower(), out enumMessagePriority))
                     {
                         itm.MessagePriorityValue = enumMessagePriority;    
                     }

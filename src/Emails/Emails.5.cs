@@ -74,8 +74,8 @@ namespace ZenteRio.Emails
                 oSettings.Add("text_prepared", TextOriginal);
             }
 
-            // None means "not set" for these enum settings; any other value is sent as is.
-            if (FetchHTMLFromURL != YesNoValue.None)
+            // NA means "not set" for these enum settings; any other value is sent as is.
+            if (FetchHTMLFromURL != YesNoValue.NA)
             {
                 oSettings.Add("message_is_html_fetch_from_url", FetchHTMLFromURL);
             }
@@ -85,12 +85,12 @@ namespace ZenteRio.Emails
                 oSettings.Add("message_html_fetch_url", FetchHTMLURLAddress);
             }
 
-            if (FetchHTMLURLWhenValue != FetchHTMLURLWhen.None)
+            if (FetchHTMLURLWhenValue != FetchHTMLURLWhen.NA)
             {
                 oSettings.Add("message_html_fetch_when", FetchHTMLURLWhenValue);
             }
 
-            if (FetchTextFromURL != YesNoValue.None)
+            if (FetchTextFromURL != YesNoValue.NA)
             {
                 oSettings.Add("message_is_text_fetch_from_url", FetchTextFromURL);
             }
@@ -100,12 +100,12 @@ namespace ZenteRio.Emails
                 oSettings.Add("message_text_fetch_url", FetchTextURLAddress);
             }
 
-            if (FetchTextURLWhenValue != FetchTextURLWhen.None)
+            if (FetchTextURLWhenValue != FetchTextURLWhen.NA)
             {
                 oSettings.Add("message_text_fetch_when", FetchTextURLWhenValue);
             }
 
-            if (MessageIsCopyText != YesNoValue.None)
+            if (MessageIsCopyText != YesNoValue.NA)
             {
                 oSettings.Add("is_copy_text_auto", MessageIsCopyText);
             }
@@ -126,7 +126,7 @@ namespace ZenteRio.Emails
                 oSettings.Add("message_template_id", MessageTemplateID);
             }
 
-            if (MessageIsSendScheduled != YesNoValue.None)
+            if (MessageIsSendScheduled != YesNoValue.NA)
             {
                 oSettings.Add("message_is_send_scheduled", MessageIsSendScheduled);
             }
@@ -137,12 +137,12 @@ namespace ZenteRio.Emails
                 oSettings.Add("send_schedule_date", SendScheduleDate);
             }
 
-            if (MessageSendScheduleValue != MessageSendSchedule.None)
+            if (MessageSendScheduleValue != MessageSendSchedule.NA)
             {
                 oSettings.Add("message_send_schedule_recurrence", MessageSendScheduleValue);
             }
 
-            if (MessageApprovalRequired != YesNoValue.None)
+            if (MessageApprovalRequired != YesNoValue.NA)
             {
                 oSettings.Add("message_approval_required", MessageApprovalRequired);
             }
@@ -157,42 +157,42 @@ namespace ZenteRio.Emails
                 oSettings.Add("message_approval_email", MessageApprovalEmail);
             }
 
-            if (InlineCss != YesNoValue.None)
+            if (InlineCss != YesNoValue.NA)
             {
                 oSettings.Add("inline_css", InlineCss);
             }
 
-            if (MessagesEmbedImages != YesNoValue.None)
+            if (MessagesEmbedImages != YesNoValue.NA)
             {
                 oSettings.Add("message_embed_images", MessagesEmbedImages);
             }
 
-            if (TrackLinks != YesNoValue.None)
+            if (TrackLinks != YesNoValue.NA)
             {
                 oSettings.Add("message_track_links", TrackLinks);
             }
 
-            if (MessagesTrackReads != YesNoValue.None)
+            if (MessagesTrackReads != YesNoValue.NA)
             {
                 oSettings.Add("message_track_reads", MessagesTrackReads);
             }
 
-            if (MessagesInsertUnsubscribeLinks != YesNoValue.None)
+            if (MessagesInsertUnsubscribeLinks != YesNoValue.NA)
             {
                 oSettings.Add("message_insert_unsubscribe_link", MessagesInsertUnsubscribeLinks);
             }
 
-            if (MessagesCanSpamFooter != YesNoValue.None)
+            if (MessagesCanSpamFooter != YesNoValue.NA)
             {
                 oSettings.Add("message_can_spam_footer", MessagesCanSpamFooter);
             }
 
-            if (MessagesIncludeAnalytics != YesNoValue.None)
+            if (MessagesIncludeAnalytics != YesNoValue.NA)
             {
                 oSettings.Add("message_include_analytics", MessagesIncludeAnalytics);
             }
 
-            if (MessagePriorityValue != MessagePriority.None)
+            if (MessagePriorityValue != MessagePriority.NA)
             {
                 oSettings.Add("message_priority", MessagePriorityValue);
             }
@@ -202,7 +202,7 @@ namespace ZenteRio.Emails
                 oSettings.Add("message_character_set", MessageCharacterSet);
             }
 
-            if (MessageEncodingValue != MessageEncodingValues.None)
+            if (MessageEncodingValue != MessageEncodingValues.NA)
             {
                 oSettings.Add("message_encoding", MessageEncodingValue);
             }
@@ -259,13 +259,13 @@ namespace ZenteRio.Emails
                 NewEmails.DateCreated = JSONData.item.create_date;
 
                 NewEmails.MessageIsSendScheduled = JSONData.item.is_scheduled;
-                NewEmails.SendScheduleDate = JSONData.item.send_scheduled_date;
+                NewEmails.SendScheduleDate = JSONData.item.send_schedule_date;
                 NewEmails.MessageSendScheduleValue = JSONData.item.scheduled_recurrence;
                 NewEmails.MessageApprovalRequired = JSONData.item.approval_required;
                 NewEmails.ApprovalRequestDate = JSONData.item.approval_request_date;
                 NewEmails.MessageApprovalName = JSONData.item.approval_name;
                 NewEmails.MessageApprovalEmail = JSONData.item.approval_email;
-                NewEmails.ApprovalDate = JSONData.item.approved_date;
+                NewEmails.ApprovalDate = JSONData.item.approval_date;
 
                 NewEmails.InlineCss = JSONData.item.inline_css;
                 NewEmails.MessagesEmbedImages = JSONData.item.embed_images;

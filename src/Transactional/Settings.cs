@@ -125,7 +125,7 @@ namespace ZenteRio.Transactional
                     IData.CallbacksOnClick = TData.item.callbacks_on_click;
                     IData.CallbacksBouncedEnabled = TData.item.callbacks_bounced_enabled;
                     IData.CallbacksOnBouncedAction = TData.item.callbacks_on_bounced;
-                    IData.CallbacksOnBouncedURL = TData.item.callbacks_onbounced_url;
+                    IData.CallbacksOnBouncedURL = TData.item.callbacks_on_bounced_url;
                     IData.CallbacksOInBouncedEmail = TData.item.callbacks_on_bounced_email;
                     IData.TrackOpens = TData.item.track_opens;
                     IData.TrackLinks = TData.item.track_links;
@@ -196,7 +196,7 @@ namespace ZenteRio.Transactional
                     IData.CallbacksOnClick = TData.item.tsetting_callbacks_on_click;
                     IData.CallbacksBouncedEnabled = TData.item.tsetting_callbacks_bounced_enabled;
                     IData.CallbacksOnBouncedAction = TData.item.tsetting_callbacks_on_bounced;
-                    IData.CallbacksOnBouncedURL = TData.item.tsetting_callbacks_onbounced_url;
+                    IData.CallbacksOnBouncedURL = TData.item.tsetting_callbacks_on_bounced_url;
                     IData.CallbacksOInBouncedEmail = TData.item.tsetting_callbacks_on_bounced_email;
                     IData.TrackOpens = TData.item.tsetting_track_opens;
                     IData.TrackLinks = TData.item.tsetting_track_links;
