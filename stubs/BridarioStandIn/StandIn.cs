@@ -33,7 +33,7 @@ namespace BridarioStandIn
 
         /// <summary>
         /// Builds the server from the command line: --urls (default http://127.0.0.1:80),
-        /// --username, --password and --contacts (a JSON array of contacts loaded at start).
+        /// --username, --password and --contacts (a JSON file whose "contacts" array is loaded at start).
         /// </summary>
         public static WebApplication Build(string[] args)
         {
@@ -43,7 +43,7 @@ namespace BridarioStandIn
             Username = builder.Configuration["username"] ?? "demo";
             Password = builder.Configuration["password"] ?? "demo-password";
             string contactsFile = builder.Configuration["contacts"] ?? Path.Combine(AppContext.BaseDirectory, "contacts.json");
-            foreach (JsonNode contact in JsonNode.Parse(File.ReadAllText(contactsFile)).AsArray())
+            foreach (JsonNode contact in JsonNode.Parse(File.ReadAllText(contactsFile))["contacts"].AsArray())
             {
                 JsonObject record = NewContact();
                 foreach (KeyValuePair<string, JsonNode> field in contact.AsObject())
