@@ -222,7 +222,6 @@ namespace BridarioStandIn
                 JsonObject contact = Find(Contacts, id);
                 if (contact == null) return Error(404, "Contact not found");
                 foreach (KeyValuePair<string, string> field in await Form(context)) Set(contact, field.Key, field.Value);
-                contact["update_count"] = Number(contact["update_count"]) + 1;
                 return Item(contact);
             });
 
