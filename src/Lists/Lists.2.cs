@@ -111,7 +111,7 @@ namespace ZenteRio.Lists
                     }
                     if (!string.IsNullOrEmpty(ListCompanyPostalCode))
                     {
-                        dataparams.Add("comapany_postal_code", ListCompanyPostalCode);
+                        dataparams.Add("company_postal_code", ListCompanyPostalCode);
                     }
                     if (!string.IsNullOrEmpty(ListCompanyTelephone))
                     {
@@ -149,7 +149,7 @@ namespace ZenteRio.Lists
                     }
                     if (!((int)ListAskForEmailUnsubscribeReason).Equals((int)YesNoValue.NA))
                     {
-                        dataparams.Add("ask_for_unsubscribe_reason ", ListAskForEmailUnsubscribeReason);
+                        dataparams.Add("ask_for_unsubscribe_reason", ListAskForEmailUnsubscribeReason);
                     }
                     if (!((int)SendUnsubscribeConfirmation).Equals((int)YesNoValue.NA))
                     {
@@ -157,8 +157,6 @@ namespace ZenteRio.Lists
                     }
                     #endregion
 
-                    // The body keys are sent exactly as written here, including their spelling and
-                    // any trailing spaces.
                     string data = REST.Put(URL, Username, Password, ListId.ToString(), dataparams, "JSON");
 
                     // The REST status is recorded first. If parsing then fails, it is replaced by

@@ -156,9 +156,7 @@ namespace ZenteRio.Lists
             }
             if (!string.IsNullOrEmpty(ListCompanyPostalCode))
             {
-                // The key is sent as "comapany_postal_code", spelled exactly as written, so
-                // renaming it changes what the service receives.
-                data.Add("comapany_postal_code", ListCompanyPostalCode);
+                data.Add("company_postal_code", ListCompanyPostalCode);
             }
             if (!string.IsNullOrEmpty(ListCompanyTelephone))
             {

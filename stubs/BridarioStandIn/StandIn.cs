@@ -123,8 +123,6 @@ namespace BridarioStandIn
         /// </summary>
         static void Set(JsonObject record, string key, string value)
         {
-            key = key.Trim();
-            if (key == "comapany_postal_code") key = "company_postal_code";
             if (key.StartsWith("contact_") || key.StartsWith("message_")) key = key.Substring(8);
             if (key == "is_send_scheduled") key = "is_scheduled";
             if (key == "send_schedule_recurrence") key = "scheduled_recurrence";

@@ -27,6 +27,7 @@ namespace ZenteRio.Tests
             Lists.Lists list = Client();
             list.ListName = "Newsletter";
             list.ListOwnerEmail = "owner@example.com";
+            list.ListCompanyPostalCode = "10115";
 
             string reply = list.CreateList();
 
@@ -37,6 +38,7 @@ namespace ZenteRio.Tests
             Assert.Equal("Newsletter", created.ListName);
             Assert.Equal("owner@example.com", created.ListOwnerEmail);
             Assert.False(string.IsNullOrEmpty(created.Hash));
+            Assert.Equal("10115", Read(created.ListId.Value).ListCompanyPostalCode);
         }
 
         [Fact]
@@ -50,6 +52,7 @@ namespace ZenteRio.Tests
             update.ListCompanyMobile = "555-0100";
             update.ListCompanyPostalCode = "43004";
             update.ListNotifyOwnerOnEmailSubscribe = Lists.Lists.YesNoValue.YES;
+            update.ListAskForEmailUnsubscribeReason = Lists.Lists.YesNoValue.YES;
 
             update.UpdateList();
 
@@ -61,6 +64,7 @@ namespace ZenteRio.Tests
             Assert.Equal("555-0100", read.ListCompanyMobile);
             Assert.Equal("43004", read.ListCompanyPostalCode);
             Assert.Equal(Lists.Lists.YesNoValue.YES, read.ListNotifyOwnerOnEmailSubscribe);
+            Assert.Equal(Lists.Lists.YesNoValue.YES, read.ListAskForEmailUnsubscribeReason);
             Assert.Equal(Lists.Lists.YesNoValue.NO, read.SendUnsubscribeConfirmation);
         }
 
