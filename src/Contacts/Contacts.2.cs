@@ -27,24 +27,24 @@ namespace ZenteRio.Contacts
             }
             //Build URI
 
-            URL = URL + "/api/" + Version + "/contacts";
+            string RequestURL = URL + "/api/" + Version + "/contacts";
             string jsonResult;
             //a contact id is required
             if (ContactID == null)
             {   
-                // The failure is kept in TransactionStatus as well as returned. The API path has
-                // already been appended to URL by this point, even when this check fails.
+                // The failure is kept in TransactionStatus as well as returned.
                 TransactionStatus = "A contact id must be supplied";
                 return TransactionStatus;
             }
             //contactId
-                jsonResult = REST.Get(URL, Username, Password, ContactID.ToString(), "JSON");
+                jsonResult = REST.Get(RequestURL, Username, Password, ContactID.ToString(), "JSON");
            
             //parse the the json string
             dynamic _contactReturnData = JsonConvert.DeserializeObject(jsonResult);
             //Create the contact object
             var _contactsDeserializeobject = new Contacts();
             //Assign the response properties
+            try
             {
                 // Each successful call replaces ReturnData with a new list that holds exactly one
                 // record, so results from earlier calls are discarded.
@@ -53,7 +53,7 @@ namespace ZenteRio.Contacts
                 // Every field is copied onto the new Contacts object, not onto this instance. Each
                 // access goes through the dynamic binder at run time. If the response has no
                 // "item" object, or a JSON value cannot convert to the target property's type, the
-                // call throws here instead of returning a message.
+                // service's error is read instead.
                 _contactsDeserializeobject.ContactID = _contactReturnData.item.id;//object id
 
                 _contactsDeserializeobject.ContactCountryID = _contactReturnData.item.country_id;
@@ -166,6 +166,19 @@ namespace ZenteRio.Contacts
 
                 // This is the only record added, so ReturnData[0] is the fetched contact.
                 ReturnData.Add(_contactsDeserializeobject);
+            }
+            catch
+            {
+                try
+                {
+                    _contactsDeserializeobject.TransactionStatusCode = _contactReturnData.error.code;
+                    _contactsDeserializeobject.TransactionStatus = _contactReturnData.error.message;
+                    _contactsDeserializeobject.TransactionStatusAdditional = _contactReturnData.error.additional;
+                    ReturnData.Add(_contactsDeserializeobject);
+                }
+                catch
+                {
+                }
             }
 
             // The caller gets the raw JSON text. The mapped record is available only through

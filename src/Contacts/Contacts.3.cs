@@ -19,7 +19,7 @@ namespace ZenteRio.Contacts
             }
             // The path is built from Version, so it must be set before the call, or the request
             // path will contain an empty segment.
-            URL = URL + "/api/" + Version + "/contacts";
+            string RequestURL = URL + "/api/" + Version + "/contacts";
             Dictionary<string, object> inputVariable = new Dictionary<string, object>();
             if (Username == "" || Password == "")
             {
@@ -139,7 +139,7 @@ namespace ZenteRio.Contacts
 
             // The contact ID travels as a separate argument in string form and is never placed in
             // the field dictionary.
-            string response = REST.Put(URL, Username, Password, ContactID.ToString(), inputVariable, "JSON");
+            string response = REST.Put(RequestURL, Username, Password, ContactID.ToString(), inputVariable, "JSON");
 
             // The response is read dynamically, so a missing "item" object, or a value that cannot
             // be converted to its property's type, throws at run time rather than at compile time.

@@ -16,9 +16,7 @@ namespace ZenteRio.Emails
         {
             if (string.IsNullOrEmpty(URL))
                 return "URL Required.";
-            // The suffix is appended before the credential check, so a failed check below still
-            // leaves URL changed, and a second call appends "/api/.../emails" again.
-            URL += "/api/" + Version + "/emails";
+            string RequestURL = URL + "/api/" + Version + "/emails";
             if (Username == "" || Password == "")
                 return "Username and Password are required.";
             // A missing list ID is reported through ReturnData and TransactionStatus as well as
@@ -135,7 +133,7 @@ namespace ZenteRio.Emails
 
             // The REST helper exposes its outcome through the static RESTStatus, which must be
             // read right after this call before another request replaces it.
-            string JSON = Services.REST.Post(URL, Username, Password, Data, "JSON");
+            string JSON = Services.REST.Post(RequestURL, Username, Password, Data, "JSON");
             TransactionStatus = Services.REST.RESTStatus;
             Emails ee = new Emails();
             ReturnData = new List<Emails>();
@@ -162,12 +160,18 @@ namespace ZenteRio.Emails
                     ee.TransactionStatus = "Successful";
                     ReturnData.Add(ee);
                 }
-                catch
+                catch (Exception ex)
                 {
-                    // If the reply has neither item nor error, this line throws out of the catch
-                    // and the call fails instead of returning.
-                    ee.TransactionStatusCode = data.error.code;
-                    ee.TransactionStatus = data.error.message;
+                    // If the reply has neither item nor error, the exception text is the status.
+                    try
+                    {
+                        ee.TransactionStatusCode = data.error.code;
+                        ee.TransactionStatus = data.error.message;
+                    }
+                    catch
+                    {
+                        ee.TransactionStatus = ex.Message;
+                    }
                     try
                     {
                         // The additional error detail is optional in the reply, so its absence is

@@ -23,9 +23,7 @@ namespace ZenteRio.Emails
                 return "URL Required.";
             }
 
-            // This appends to URL in place, so calling GetEmail twice on the same instance
-            // produces a doubled path.
-            this.URL = this.URL + "/api/" + this.Version + "/emails";
+            string RequestURL = this.URL + "/api/" + this.Version + "/emails";
 
             // Only empty strings are rejected here; null credentials pass this check and go on to
             // the request.
@@ -38,8 +36,6 @@ namespace ZenteRio.Emails
             dynamic DataIn;
             Emails EmailData = null;
 
-            // The URL is already rewritten by the time this check runs, so an early return here
-            // still leaves URL changed.
             if (this.MessageID == null)
             {
                 this.TransactionStatus = "A message id must be supplied";
@@ -47,7 +43,7 @@ namespace ZenteRio.Emails
             }
 
 
-            ReturnJSON = REST.Get(this.URL, this.Username, this.Password, this.MessageID.ToString(), "JSON");
+            ReturnJSON = REST.Get(RequestURL, this.Username, this.Password, this.MessageID.ToString(), "JSON");
             DataIn = Newtonsoft.Json.JsonConvert.DeserializeObject(ReturnJSON);
 
             // Results go onto a fresh object; this instance only carries the request settings and
@@ -81,11 +77,9 @@ namespace ZenteRio.Emails
                 EmailData.MessageTemplateID                  = DataIn.item.template_id;
                 EmailData.DateCreated                        = DataIn.item.create_date;
                 EmailData.MessageIsSendScheduled             = DataIn.item.is_scheduled;
-                // This value is overwritten below by send_date, so send_schedule_date never
-                // survives in SendScheduleDate.
                 EmailData.SendScheduleDate                   = DataIn.item.send_schedule_date;
                 EmailData.MessageSendScheduleValue           = DataIn.item.scheduled_recurrence;
-                EmailData.SendScheduleDate                   = DataIn.item.send_date;
+                EmailData.SendDate                           = DataIn.item.send_date;
                 EmailData.MessageApprovalRequired            = DataIn.item.approval_required;
                 EmailData.ApprovalRequestDate                = DataIn.item.approval_request_date;
                 EmailData.MessageApprovalName                = DataIn.item.approval_name;

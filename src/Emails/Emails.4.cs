@@ -21,10 +21,7 @@ namespace ZenteRio.Emails
             {
                 return "URL Required.";
             }
-            // URL is overwritten with the full endpoint, so a second call on the same instance
-            // appends "/api/<Version>/emails" again; this runs before the credential check, so
-            // even a call rejected for missing credentials leaves URL extended.
-            this.URL = this.URL + "/api/" + Version + "/emails";
+            string RequestURL = this.URL + "/api/" + Version + "/emails";
 
             // A null Username or Password passes this test because only empty strings are
             // compared.
@@ -36,17 +33,16 @@ namespace ZenteRio.Emails
             Dictionary<string, object> _queryStringParams = new Dictionary<string, object>();
             _queryStringParams.Add("page", this.Page);
             _queryStringParams.Add("count", this.Limit);
-            // Dictionary.Add throws ArgumentException on a repeated key, so more than one OrderBy
-            // entry throws here, outside the try block, and the exception reaches the caller.
+            // Only the first OrderBy entry is sent; later entries find the keys taken.
             foreach(var _pair in OrderBy)
             {
-                _queryStringParams.Add("order", _pair.Key);
-                _queryStringParams.Add("direction", _pair.Value);
+                _queryStringParams.TryAdd("order", _pair.Key);
+                _queryStringParams.TryAdd("direction", _pair.Value);
             }
 
             // The empty string is passed in the slot before the query parameters; the list request
             // sends no body.
-            var _returnString = ZenteRio.Services.REST.Get(this.URL, this.Username, this.Password, "", _queryStringParams, "Json"); 
+            var _returnString = ZenteRio.Services.REST.Get(RequestURL, this.Username, this.Password, "", _queryStringParams, "Json"); 
            
             // Remove escape sequences
             _returnString = Regex.Replace(_returnString, @"\\n", String.Empty);
@@ -139,9 +135,7 @@ namespace ZenteRio.Emails
                     {
                         itm.MessageSendScheduleValue = enumSchedule;    
                     }
-                    // This second assignment to SendScheduleDate overwrites the send_schedule_date
-                    // value read above with send_date.
-                    itm.SendScheduleDate = (int?)_jsonData["collection"][i]["data"]["send_date"];
+                    itm.SendDate = (int?)_jsonData["collection"][i]["data"]["send_date"];
                     enumYesNo = YesNoValue.NA;
                     if(Enum.TryParse<YesNoValue>(_jsonData["collection"][i]["data"]["approval_required"].ToString().ToLower(), out enumYesNo))
                     {
@@ -246,9 +240,7 @@ namespace ZenteRio.Emails
             {
                 return "URL Required.";
             }
-            // As in ListEmails, URL is extended in place and before the credential check, so reuse
-            // of the instance duplicates the path.
-            this.URL = this.URL + "/api/" + Version + "/email_actions/send";
+            string RequestURL = this.URL + "/api/" + Version + "/email_actions/send";
 
     	    if (Username == "" || Password == "") 
             {
@@ -264,7 +256,7 @@ namespace ZenteRio.Emails
             }
             
             // The message id itself, as text, is the request body.
-            var _returnString = ZenteRio.Services.REST.Post(this.URL, this.Username, this.Password, this.MessageID.ToString(), "JSON");
+            var _returnString = ZenteRio.Services.REST.Post(RequestURL, this.Username, this.Password, this.MessageID.ToString(), "JSON");
             // Parsing happens outside the try, so a non-JSON response throws to the caller before
             // ReturnData is reset.
             dynamic _jsonReturn = JsonConvert.DeserializeObject(_returnString);
@@ -280,13 +272,20 @@ namespace ZenteRio.Emails
                                 ret.TransactionStatus = "Successful";
         			ReturnData.Add(ret);
         		}
-        		catch 
+        		catch (Exception ex)
         		{
-                    // If the response has neither "item" nor "error", this line throws from inside
-                    // the catch block and the exception reaches the caller.
-                    ret.TransactionStatusCode = _jsonReturn.error.code;
-                    ret.TransactionStatus = _jsonReturn.error.message;
-                    ret.TransactionStatusAdditional = _jsonReturn.error.additional;
+                    // If the response has neither "item" nor "error", the exception text is the
+                    // status.
+                    try
+                    {
+                        ret.TransactionStatusCode = _jsonReturn.error.code;
+                        ret.TransactionStatus = _jsonReturn.error.message;
+                        ret.TransactionStatusAdditional = _jsonReturn.error.additional;
+                    }
+                    catch
+                    {
+                        ret.TransactionStatus = ex.Message;
+                    }
                     ReturnData.Add(ret);
         		}
             return _returnString;

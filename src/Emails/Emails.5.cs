@@ -19,7 +19,7 @@ namespace ZenteRio.Emails
                 return "URL Required.";
             }
 
-            URL = URL + "/api/" + Version + "/emails";
+            string RequestURL = URL + "/api/" + Version + "/emails";
 
             if (Username == "" || Password == "")
             {
@@ -209,7 +209,7 @@ namespace ZenteRio.Emails
 
             // The settings dictionary only holds the keys added above, so an update with nothing
             // filled in still sends the message id with an empty body.
-            string sJSONResponse = Services.REST.Put(URL, Username, Password, MessageID.ToString(), oSettings, "JSON");
+            string sJSONResponse = Services.REST.Put(RequestURL, Username, Password, MessageID.ToString(), oSettings, "JSON");
 
             // RESTStatus is read through the REST type, not an instance, so it is read straight
             // after this call before any other request can change it.

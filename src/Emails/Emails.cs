@@ -134,6 +134,7 @@ namespace ZenteRio.Emails
         // return message
         public String Hash { get; private set; }
         public int? DateCreated { get; private set; }
+        public int? SendDate { get; private set; }
         public int? ApprovalRequestDate { get; private set; }
         public int? ApprovalDate { get; private set; }
         public int? TotalSent { get; private set; }

@@ -71,10 +71,8 @@ namespace ZenteRio.ListContacts
         /// <returns>Returns an object from Bridario containing the transaction status.</returns>
         public string CreateListSubscription()
         {
-            // URL is extended in place, so it must hold only the base address when this is called.
-            // A second call on the same object would append the path again.
             if (string.IsNullOrEmpty(URL)) return "URL required.";
-            URL += "/api/" + Version + "/list_subscriptions";
+            string RequestURL = URL + "/api/" + Version + "/list_subscriptions";
             if (Username == "" || Password == "") return "Username and Password are required.";
             Dictionary<string, object> postValues = new Dictionary<string, object>();
 
@@ -89,7 +87,7 @@ namespace ZenteRio.ListContacts
             if (EmailStatus != StatusValues.NA) postValues.Add("email_status", EmailStatus);
             if (MobileStatus != StatusValues.NA) postValues.Add("mobile_status", MobileStatus);
 
-            string ret = REST.Post(URL, Username, Password, ListID.ToString(), postValues, "JSON");
+            string ret = REST.Post(RequestURL, Username, Password, ListID.ToString(), postValues, "JSON");
             dynamic any = JsonConvert.DeserializeObject(ret);
             ListContacts lb = new ListContacts();
             ReturnData = new List<ListContacts>();
@@ -97,7 +95,7 @@ namespace ZenteRio.ListContacts
             // ReturnData stays empty and the raw response is still returned.
             try
             {
-                lb.TransactionStatus = any.value;
+                lb.TransactionStatus = any.value.ToString();
                 ReturnData.Add(lb);
             }
             catch
@@ -132,8 +130,7 @@ namespace ZenteRio.ListContacts
         public string UnsubscribeContact()
         {
             if (string.IsNullOrEmpty(URL)) return "URL required.";
-            // URL is extended in place, so it must hold only the base address when this is called.
-            URL += "/api/" + Version + "/list_subscriptions";
+            string RequestURL = URL + "/api/" + Version + "/list_subscriptions";
             if (Username == "" || Password == "") return "Username and Password are required.";
             Dictionary<string, object> postValues = new Dictionary<string, object>();
 
@@ -145,13 +142,13 @@ namespace ZenteRio.ListContacts
             postValues.Add("email_status", "unsubscribed");
             postValues.Add("mobile_status", "unsubscribed");
 
-            string ret = REST.Post(URL, Username, Password, ListID.ToString(), postValues, "JSON");
+            string ret = REST.Post(RequestURL, Username, Password, ListID.ToString(), postValues, "JSON");
             dynamic any = JsonConvert.DeserializeObject(ret);
             ListContacts lb = new ListContacts();
             ReturnData = new List<ListContacts>();
             try
             {
-                lb.TransactionStatus = any.value;
+                lb.TransactionStatus = any.value.ToString();
                 ReturnData.Add(lb);
             }
             catch
@@ -186,8 +183,7 @@ namespace ZenteRio.ListContacts
         public string GetListSubscription()
         {
             if (string.IsNullOrEmpty(URL)) return "URL required.";
-            // URL is extended in place, so it must hold only the base address when this is called.
-            URL += "/api/" + Version + "/list_subscriptions";
+            string RequestURL = URL + "/api/" + Version + "/list_subscriptions";
             if (Username == "" || Password == "") return "Username and Password are required.";
             // The list id and the contact id are passed in this order, as consecutive path
             // segments.
@@ -195,7 +191,7 @@ namespace ZenteRio.ListContacts
             lstCollection.Add(ListID);
             lstCollection.Add(ContactID);
 
-            string ret = REST.Get(URL, Username, Password, lstCollection, "JSON");
+            string ret = REST.Get(RequestURL, Username, Password, lstCollection, "JSON");
             dynamic any = JsonConvert.DeserializeObject(ret);
             ListContacts lb = new ListContacts();
             ReturnData = new List<ListContacts>();
@@ -262,19 +258,18 @@ namespace ZenteRio.ListContacts
         public string ShowListSubscriptions()
         {
             if (string.IsNullOrEmpty(URL)) return "URL required.";
-            // URL is extended in place, so it must hold only the base address when this is called.
-            URL += "/api/" + Version + "/list_subscriptions";
+            string RequestURL = URL + "/api/" + Version + "/list_subscriptions";
             if (Username == "" || Password == "") return "Username and Password are required.";
             Dictionary<string, object> postValues = new Dictionary<string, object>();
 
             if (Page.HasValue) postValues.Add("page", Page);
             if (Count.HasValue) postValues.Add("count", Count);
-            // Each entry adds the fixed keys "order" and "direction". A second OrderBy entry makes
-            // Add throw on the duplicate key, so at most one entry can be used.
+            // Each entry uses the fixed keys "order" and "direction", so only the first OrderBy
+            // entry is sent.
             foreach (KeyValuePair<string, OrderDirection> entry in OrderBy)
             {
-                postValues.Add("order", entry.Key);
-                postValues.Add("direction", entry.Value);
+                postValues.TryAdd("order", entry.Key);
+                postValues.TryAdd("direction", entry.Value);
             }
 
             if (Filters.Count > 0)
@@ -287,14 +282,22 @@ namespace ZenteRio.ListContacts
                 }
             }
            
-            string ret = REST.Get(URL, Username, Password, ListID.ToString(), postValues, "JSON");
+            string ret = REST.Get(RequestURL, Username, Password, ListID.ToString(), postValues, "JSON");
 
             JObject o = JObject.Parse(ret);
-            // A response without a "collection" array makes the loop below fail, so only a
-            // collection-shaped body is supported.
             JArray values = (JArray)o["collection"];
 
             ReturnData = new List<ListContacts>();
+            // A response without a "collection" array is the service's error object.
+            if (values == null)
+            {
+                ListContacts error = new ListContacts();
+                error.TransactionStatusCode = Convert.ToString(o["error"]?["code"]);
+                error.TransactionStatus = Convert.ToString(o["error"]?["message"]);
+                error.TransactionStatusAdditional = Convert.ToString(o["error"]?["additional"]);
+                ReturnData.Add(error);
+                return ret;
+            }
 
             for (int i = 0; i < values.Count; i++)
             {
@@ -327,10 +330,9 @@ namespace ZenteRio.ListContacts
                         lb.MobileStatus = tryParse;
                     }
 
-                    // These casts to int fail on a null or missing date, and that skips the whole
-                    // record.
-                    lb.EmailUnsubscribeDate = (int)o["collection"][i]["data"]["email_unsubscribed_date"];
-                    lb.MobileUnsubscribeDate = (int)o["collection"][i]["data"]["mobile_unsubscribed_date"];
+                    // A contact that was never unsubscribed has null dates here.
+                    lb.EmailUnsubscribeDate = (int?)o["collection"][i]["data"]["email_unsubscribed_date"];
+                    lb.MobileUnsubscribeDate = (int?)o["collection"][i]["data"]["mobile_unsubscribed_date"];
                     lb.EmailUnsubscribedReason = (string)o["collection"][i]["data"]["email_unsubscribed_reason"];
 
                     lb.TransactionStatus = "Success";
@@ -347,13 +349,13 @@ namespace ZenteRio.ListContacts
 
         public string bulkListSubscriptions() 
         {
-            // Only the scheme and host of URL are kept. Any port, path or version already in URL
+            // Only the scheme, host and port of URL are kept. Any path or version already in URL
             // is dropped before the bulk path is built.
             Uri myUri = new Uri(URL);
-            string host = myUri.Host;
+            string host = myUri.Authority;
             // The list in the path comes from this object's ListID, not from the entries in the
             // batch.
-            URL = myUri.Scheme + Uri.SchemeDelimiter + host.ToString() + "/api/2.0/list_subscriptions/" + ListID.ToString() + "/bulk";
+            string RequestURL = myUri.Scheme + Uri.SchemeDelimiter + host.ToString() + "/api/2.0/list_subscriptions/" + ListID.ToString() + "/bulk";
             // Each contact is keyed by a 1-based counter. Two contacts give
             // {"subscriptions":{"1":{...},"2":{...}}}.
             int counter =1;
@@ -388,7 +390,7 @@ namespace ZenteRio.ListContacts
 
             // The payload goes as JSON but the response is requested as XML, unlike the other
             // calls.
-            string ret = REST.PostWithJson(URL, Username, Password, outterJson.ToString(),"XML");
+            string ret = REST.PostWithJson(RequestURL, Username, Password, outterJson.ToString(),"XML");
             return ret;
         }
 
@@ -397,16 +399,15 @@ namespace ZenteRio.ListContacts
         /// </summary>
         public string getBridarioContactSubscriptionFile(int listID)
         {
-            // This call uses API version 3.0 rather than the Version field, and it extends URL in
-            // place.
-            URL += "/api/3.0/subscriptions/export";
+            // This call uses API version 3.0 rather than the Version field.
+            string RequestURL = URL + "/api/3.0/subscriptions/export";
             StringBuilder json = new StringBuilder();
             json.Append("{");
             // The list id is sent as a string inside a one-element array.
             json.Append("\"list_ids\":[\"" + listID.ToString() + "\"],");
             json.Append("\"fields\":[\"contact_id\",\"contact_unique_id\",\"list_id\",\"cmapping_email_status\"]");
             json.Append("}");
-            string ret = REST.PostWithJson(URL, Username, Password,json.ToString(), "JSON");
+            string ret = REST.PostWithJson(RequestURL, Username, Password,json.ToString(), "JSON");
             // The path is cleared first, so a failed or unparsable response leaves it empty rather
             // than holding a previous file.
             subscriptionsFilePath = "";

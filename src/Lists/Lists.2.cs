@@ -22,14 +22,10 @@ namespace ZenteRio.Lists
             }
             else
             {
-                // URL is overwritten in place, so a second call on the same instance appends
-                // "/api/{Version}/lists" again and builds a doubled path.
-                URL = URL + "/api/" + Version + "/lists";
+                string RequestURL = URL + "/api/" + Version + "/lists";
 
                 Dictionary<string, dynamic> dataparams = new Dictionary<string, dynamic>();
-                // The credentials are checked only after URL has been rewritten, so a failure here
-                // still leaves URL changed. An empty string fails this check, but a null passes
-                // it.
+                // An empty string fails this check, but a null passes it.
                 if (Username == "" || Password == "")
                 {
                     return "Username and Password are required.";
@@ -39,7 +35,7 @@ namespace ZenteRio.Lists
 
                     #region Header
 
-                    // ListId is also checked after the URL rewrite and before any parameters are
+                    // ListId is also checked before any parameters are
                     // collected. It is required because it is passed to the PUT as the resource
                     // id.
                     if (ListId == null)
@@ -157,7 +153,7 @@ namespace ZenteRio.Lists
                     }
                     #endregion
 
-                    string data = REST.Put(URL, Username, Password, ListId.ToString(), dataparams, "JSON");
+                    string data = REST.Put(RequestURL, Username, Password, ListId.ToString(), dataparams, "JSON");
 
                     // The REST status is recorded first. If parsing then fails, it is replaced by
                     // the exception message.

@@ -15,9 +15,7 @@ namespace ZenteRio.Lists
         {
             if (string.IsNullOrEmpty(URL)) { return "URL Required."; }
 
-            // URL is rewritten in place and then holds "/api/{Version}/lists" before the
-            // credentials are checked.
-            URL = URL + "/api/" + Version + "/lists";
+            string RequestURL = URL + "/api/" + Version + "/lists";
 
             // Only empty strings are rejected here; null credentials pass this check.
             if (Username == "" || Password == "") { return "Username and Password are required."; }
@@ -29,7 +27,7 @@ namespace ZenteRio.Lists
             }
 
 
-            string resultset = REST.Get(URL, Username, Password, ListId.ToString(), "JSON");
+            string resultset = REST.Get(RequestURL, Username, Password, ListId.ToString(), "JSON");
             // This instance keeps the REST status; the "Successful" status is set only on the new
             // object stored in ReturnData.
             TransactionStatus = REST.RESTStatus;

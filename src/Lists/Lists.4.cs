@@ -41,10 +41,7 @@ namespace ZenteRio.Lists
         public string ListLists()
         {
             if (String.IsNullOrEmpty(URL)) { return "URL Required."; }
-            // URL is rewritten in place before the credential check, so the path is appended even
-            // when the call returns early. A second call on the same instance appends
-            // "/api/2.0/lists" again.
-            URL = URL + "/api/" + Version + "/lists";
+            string RequestURL = URL + "/api/" + Version + "/lists";
 
             // Only empty strings are rejected here; null credentials pass this check.
             if (Username == "" || Password == "")
@@ -60,16 +57,16 @@ namespace ZenteRio.Lists
             if (Limit.HasValue)
                 Query.Add("count", Limit);
 
-            // Dictionary.Add throws on a duplicate key, so only one OrderBy entry is supported; a
-            // second entry throws ArgumentException here, outside the try block below.
+            // Only one OrderBy entry is supported: a later entry finds the keys taken and is not
+            // sent.
             foreach (KeyValuePair<string, OrderDirection> OrderByRec in OrderBy)
             {
-                Query.Add("order", OrderByRec.Key);
-                Query.Add("direction", OrderByRec.Value);
+                Query.TryAdd("order", OrderByRec.Key);
+                Query.TryAdd("direction", OrderByRec.Value);
             }
 
             // The raw response is returned to the caller whatever happens during parsing below.
-            string RestReturn = REST.Get(URL, Username, Password, "", Query, "JSON");
+            string RestReturn = REST.Get(RequestURL, Username, Password, "", Query, "JSON");
 
             // This is set before parsing, so a parse failure replaces the REST status with the
             // exception message.
@@ -163,14 +160,13 @@ namespace ZenteRio.Lists
         {
             if (String.IsNullOrEmpty(URL)) { return "URL Required."; }
 
-            URL = URL + "/api/" + Version + "/lists";
+            string RequestURL = URL + "/api/" + Version + "/lists";
 
             if (Username == "" || Password == "")
             {
                 return "Username and Password are required.";
             }
 
-            // The id check comes after the URL has already been extended.
             if (ListId == null)
             {
                 this.TransactionStatus = "A list id must be supplied";
@@ -179,7 +175,7 @@ namespace ZenteRio.Lists
 
             // The list id goes to REST.Delete as its own argument, while the base URL stays the
             // collection path.
-            string RestReturn = REST.Delete(URL, Username, Password, ListId.ToString(), "JSON");
+            string RestReturn = REST.Delete(RequestURL, Username, Password, ListId.ToString(), "JSON");
 
             this.TransactionStatus = REST.RESTStatus;
 
@@ -190,7 +186,7 @@ namespace ZenteRio.Lists
         {
             if (String.IsNullOrEmpty(URL)) { return "URL Required."; }
 
-            URL = URL + "/api/" + Version + "/list_actions/empty";
+            string RequestURL = URL + "/api/" + Version + "/list_actions/empty";
 
             if (Username == "" || Password == "")
             {
@@ -206,7 +202,7 @@ namespace ZenteRio.Lists
 
 
             // The list id goes to REST.Post as an argument rather than into the URL path.
-            string RestReturn = REST.Post(URL, Username, Password, ListId.ToString(), "JSON");
+            string RestReturn = REST.Post(RequestURL, Username, Password, ListId.ToString(), "JSON");
 
             this.TransactionStatus = REST.RESTStatus;
 
@@ -221,7 +217,7 @@ namespace ZenteRio.Lists
         {
             if (String.IsNullOrEmpty(URL)) { return "URL Required."; }
 
-            URL = URL + "/api/" + Version + "/list_actions/merge";
+            string RequestURL = URL + "/api/" + Version + "/list_actions/merge";
 
             if (Username == "" || Password == "")
             {
@@ -240,11 +236,10 @@ namespace ZenteRio.Lists
                 return this.TransactionStatus;
             }
 
-            // The ids are appended only after both null checks pass, so a rejected call leaves
-            // just the action path on URL.
-            URL = URL + "/" + fromListID.ToString() + "/" + intoListID.ToString();
+            // The ids are appended only after both null checks pass.
+            RequestURL = RequestURL + "/" + fromListID.ToString() + "/" + intoListID.ToString();
             
-            string RestReturn = REST.Post(URL, Username, Password, "", "JSON");
+            string RestReturn = REST.Post(RequestURL, Username, Password, "", "JSON");
 
             this.TransactionStatus = REST.RESTStatus;
 

@@ -97,9 +97,7 @@ namespace ZenteRio.Lists
                 // callers cannot tell them apart by type.
                 return "URL Required.";
             }
-            // URL is overwritten with the full endpoint, so calling CreateList twice on one
-            // instance appends "/api/{Version}/lists" a second time.
-            URL = URL + "/api/" + Version + "/lists";
+            string RequestURL = URL + "/api/" + Version + "/lists";
             //Parent dictionary to be serialized as JSON
             Dictionary<string, object> data = new Dictionary<string, object>();
             // Only empty strings are rejected here; a null Username or Password passes this check
@@ -181,7 +179,7 @@ namespace ZenteRio.Lists
 
             // The raw response text is what CreateList returns, whether or not the parse below
             // succeeds.
-            string result = Services.REST.Post(URL, Username, Password, "", data, "JSON");
+            string result = Services.REST.Post(RequestURL, Username, Password, "", data, "JSON");
             // The status from the REST call is kept here and is only replaced once the response
             // parses, either with "OK" or with the exception message.
             TransactionStatus = Services.REST.RESTStatus;

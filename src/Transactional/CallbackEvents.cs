@@ -60,8 +60,7 @@ namespace ZenteRio.Transactional
             {
                 return "URL Required.";
             }
-            // URL is rewritten in place to include the API path before the call.
-            URL = URL + "/api/" + Version + "/trans_callback_events";
+            string RequestURL = URL + "/api/" + Version + "/trans_callback_events";
             if (string.IsNullOrEmpty(this.TransactionID))
             {
                 TransactionStatus = "A transaction id must be supplied";
@@ -69,7 +68,7 @@ namespace ZenteRio.Transactional
             }
 
             // The transaction ID is passed as the resource identifier of the GET.
-            var jsonRaw = ZenteRio.Services.REST.Get(this.URL, this.Username, this.Password, this.TransactionID.ToString(), "JSON");
+            var jsonRaw = ZenteRio.Services.REST.Get(RequestURL, this.Username, this.Password, this.TransactionID.ToString(), "JSON");
 
             // Invalid JSON throws here, outside the try, so it reaches the caller.
             dynamic result = JsonConvert.DeserializeObject(jsonRaw);
@@ -124,25 +123,25 @@ namespace ZenteRio.Transactional
             {
                 return "URL Required.";
             }
-            URL = URL + "/api/" + Version + "/trans_callback_events";
+            string RequestURL = URL + "/api/" + Version + "/trans_callback_events";
 
             Dictionary<string, object> parameters = new Dictionary<string, object>();
             if (Page.HasValue) { parameters.Add("page", Page); }
             // The page size is sent to the API under the name "count".
             if (Limit.HasValue) { parameters.Add("count", Limit); }
 
-            // OrderBy must hold at most one entry, because a second entry would Add "order" and
-            // "direction" again and throw on the duplicate keys.
+            // Only the first OrderBy entry is sent; a later entry finds "order" and "direction"
+            // taken.
             if (OrderBy.Count > 0)
             {
                 foreach (KeyValuePair<string, OrderDirection> item in OrderBy)
                 {
-                    parameters.Add("order", item.Key);
-                    parameters.Add("direction", item.Value);
+                    parameters.TryAdd("order", item.Key);
+                    parameters.TryAdd("direction", item.Value);
                 }
             }
 
-            var jsonRaw = ZenteRio.Services.REST.Get(this.URL, this.Username, this.Password, "", parameters, "JSON");
+            var jsonRaw = ZenteRio.Services.REST.Get(RequestURL, this.Username, this.Password, "", parameters, "JSON");
 
             // Invalid JSON throws here, before the try, so it reaches the caller.
             JObject result = JObject.Parse(jsonRaw);

@@ -86,25 +86,22 @@ namespace ZenteRio.Transactional
             {
                 return "URL Required.";
             }
-            // URL is overwritten with the endpoint path, so calling this method or
-            // ListTransactionalGroups again on the same instance appends "/api/2.0/trans_groups" a
-            // second time.
-            URL = URL + "/api/" + Version + "/trans_groups";
+            string RequestURL = URL + "/api/" + Version + "/trans_groups";
 
             // Only empty strings are rejected here; a null Username or Password passes this check.
             if (Username == "" || Password == "")
             {
                 return "Username and Password are required.";
             }
-            // A missing GroupID sets TransactionStatus on this instance but does not stop the
-            // request, which is then sent with an empty id string.
+            // A missing GroupID sets TransactionStatus on this instance and stops the request.
             if (!GroupID.HasValue)
             {
                 TransactionStatus = "A group id must be supplied";
+                return TransactionStatus;
             }
 
 
-            var rData = REST.Get(URL, Username, Password, GroupID.ToString(), "JSON");
+            var rData = REST.Get(RequestURL, Username, Password, GroupID.ToString(), "JSON");
 
             // The reply is read through dynamic member access; a missing member or a value that
             // cannot convert to the target property type throws RuntimeBinderException, which the
@@ -175,7 +172,7 @@ namespace ZenteRio.Transactional
             {
                 return "URL Required.";
             }
-            URL = URL + "/api/" + Version + "/trans_groups";
+            string RequestURL = URL + "/api/" + Version + "/trans_groups";
 
             if (Username == "" || Password == "")
             {
@@ -200,17 +197,16 @@ namespace ZenteRio.Transactional
             }
             if (OrderBy.Count > 0)
             {
-                // Each OrderBy entry adds the fixed keys "order" and "direction", so a second
-                // entry throws ArgumentException from Dictionary.Add; only one sort column can be
-                // sent per call.
+                // Each OrderBy entry uses the fixed keys "order" and "direction", so only the first
+                // sort column is sent per call.
                 foreach (var item in OrderBy)
                 {
-                    orderbys.Add("order", item.Key);
+                    orderbys.TryAdd("order", item.Key);
                     // The enum name is lower-cased, so DESC is sent as "desc".
-                    orderbys.Add("direction", item.Value.ToString().ToLower());
+                    orderbys.TryAdd("direction", item.Value.ToString().ToLower());
                 }
             }
-            var rData = REST.Get(URL, Username, Password, "", orderbys, "JSON");
+            var rData = REST.Get(RequestURL, Username, Password, "", orderbys, "JSON");
 
 
             // JObject.Parse and the JArray cast run outside the try, so a reply that is not a JSON

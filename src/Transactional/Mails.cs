@@ -116,11 +116,10 @@ namespace ZenteRio.Transactional
         public string GetTransactionalMail()
         {
             // SET THE URL
+            string RequestURL = URL;
             if (!string.IsNullOrEmpty(URL))
             {
-                // Each call rewrites URL in place with the endpoint path appended, so URL must be
-                // reset to the base address before another call on the same instance.
-                URL = URL + "/api/" + Version + "/trans_mails";
+                RequestURL = URL + "/api/" + Version + "/trans_mails";
             }
 
             // Only empty strings are rejected here; a null Username or Password passes this check.
@@ -136,7 +135,7 @@ namespace ZenteRio.Transactional
 
             // The transaction id is passed as the resource identifier, so the request goes to the
             // single-mail endpoint under trans_mails.
-            string ReturnFromService = REST.Get(URL, Username, Password, TransactionID.ToString(), "JSON");
+            string ReturnFromService = REST.Get(RequestURL, Username, Password, TransactionID.ToString(), "JSON");
 
             dynamic json = JsonConvert.DeserializeObject(ReturnFromService);
             Mails DataReturned = new Mails();
@@ -180,11 +179,10 @@ namespace ZenteRio.Transactional
         public string ListTransactionalMails()
         {
             // SET THE URL
+            string RequestURL = URL;
             if (!string.IsNullOrEmpty(URL))
             {
-                // The path is appended to URL itself, so calling this twice on one instance
-                // doubles the path unless URL is reset.
-                URL = URL + "/api/" + Version + "/trans_mails";
+                RequestURL = URL + "/api/" + Version + "/trans_mails";
             }
             else
             {
@@ -215,10 +213,9 @@ namespace ZenteRio.Transactional
             // OrderBy
             foreach (KeyValuePair<OrderField, OrderDirection> pair in OrderBy)
             {
-                // ExtraRequestParams is a dictionary, so a second OrderBy entry throws
-                // ArgumentException on the duplicate "order" key; only one ordering is supported.
-                ExtraRequestParams.Add("order", pair.Key);
-                ExtraRequestParams.Add("direction", pair.Value);
+                // ExtraRequestParams is a dictionary, so only the first OrderBy entry is sent.
+                ExtraRequestParams.TryAdd("order", pair.Key);
+                ExtraRequestParams.TryAdd("direction", pair.Value);
             }
 
             //FilterDayBetween
@@ -227,8 +224,8 @@ namespace ZenteRio.Transactional
                 foreach (KeyValuePair<int, int> Between in FilterDayBetween)
                 {
                     // The key and value are joined with a comma, e.g. 1400000000 and 1400086400
-                    // give "1400000000,1400086400". A second pair throws on the duplicate key.
-                    ExtraRequestParams.Add("filters[send_date]", Between.Key + "," + Between.Value);
+                    // give "1400000000,1400086400". Only the first pair is sent.
+                    ExtraRequestParams.TryAdd("filters[send_date]", Between.Key + "," + Between.Value);
                 }
             }
 
@@ -275,7 +272,7 @@ namespace ZenteRio.Transactional
 
             #endregion
 
-            string ReturnFromService = REST.Get(URL, Username, Password, "", ExtraRequestParams, "JSON");
+            string ReturnFromService = REST.Get(RequestURL, Username, Password, "", ExtraRequestParams, "JSON");
 
             #region PROCESS RETURN
 
@@ -372,11 +369,10 @@ namespace ZenteRio.Transactional
             Dictionary<string, object> ExtraRequestParams = new Dictionary<string, object>();
             
             // SET THE URL
+            string RequestURL = URL;
             if (!string.IsNullOrEmpty(URL))
             {
-                // The same in-place URL rewrite applies here; reset URL before reusing the
-                // instance.
-                URL = URL + "/api/" + Version + "/trans_mails";
+                RequestURL = URL + "/api/" + Version + "/trans_mails";
             }
 
             if (this.Username == "" || this.Password == "")
@@ -437,9 +433,8 @@ namespace ZenteRio.Transactional
                 ExtraRequestParams.Add("headers[cc][" + pair.Key + "]", pair.Value);
             }
 
-            // Only an empty Subject is rejected; a null Subject is added as a null parameter
-            // value.
-            if (Subject != "")
+            // An empty or null Subject is rejected.
+            if (!string.IsNullOrEmpty(Subject))
             {
                 ExtraRequestParams.Add("headers[subject]", Subject);
             }
@@ -557,7 +552,7 @@ namespace ZenteRio.Transactional
             #endregion
 
             // post to the service
-            string ReturnFromService = REST.Post(URL, Username, Password, ExtraRequestParams, "JSON");
+            string ReturnFromService = REST.Post(RequestURL, Username, Password, ExtraRequestParams, "JSON");
 
             #region PROCESS RETURN
 
@@ -609,11 +604,10 @@ namespace ZenteRio.Transactional
             Dictionary<string, object> ExtraRequestParams = new Dictionary<string, object>();
 
             // SET THE URL
+            string RequestURL = URL;
             if (!string.IsNullOrEmpty(URL))
             {
-                // The template endpoint is appended to URL in place, so URL must hold only the
-                // base before this call.
-                URL = URL + "/api/" + Version + "/trans_mails/template";
+                RequestURL = URL + "/api/" + Version + "/trans_mails/template";
             }
 
             if (this.Username == "" || this.Password == "")
@@ -704,7 +698,7 @@ namespace ZenteRio.Transactional
                 ExtraRequestParams.Add("tags[" + pair.Key + "]", pair.Value);
             }
 
-            string ReturnFromService = REST.Post(URL, Username, Password, ExtraRequestParams, "JSON");
+            string ReturnFromService = REST.Post(RequestURL, Username, Password, ExtraRequestParams, "JSON");
             
             #region PROCESS RETURN
 

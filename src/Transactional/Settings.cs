@@ -62,12 +62,10 @@ namespace ZenteRio.Transactional
         public string CreateTransactionalSetting()
         {
 
+            string RequestURL = URL;
             if (!string.IsNullOrEmpty(URL))
             {
-                // URL is changed in place, so every call appends the path to its current value: a
-                // base of "host" becomes "host/api/2.0/trans_settings" after one call and gets the
-                // path twice after a second call on the same object.
-                URL += "/api/" + Version + "/trans_settings";
+                RequestURL += "/api/" + Version + "/trans_settings";
             }
 
 
@@ -101,7 +99,7 @@ namespace ZenteRio.Transactional
                 if (GroupBySubject != YesNoValue.NA) { parameters.Add("group_by_subject", GroupBySubject); }
 
  
-                json = REST.Post(URL, Username, Password, parameters, "JSON");
+                json = REST.Post(RequestURL, Username, Password, parameters, "JSON");
 
                 // The reply is read as a dynamic object; a missing member or a value that cannot
                 // convert to the target property type throws at the assignment and lands in the
@@ -163,9 +161,10 @@ namespace ZenteRio.Transactional
         /// </summary>
         public string GetTransactionalSetting()
         {
+            string RequestURL = URL;
             if (!string.IsNullOrEmpty(URL))
             {
-                URL += "/api/" + Version + "/trans_settings";
+                RequestURL += "/api/" + Version + "/trans_settings";
             }
 
             if (Username == "" || Password == "")
@@ -176,7 +175,7 @@ namespace ZenteRio.Transactional
             {
                 Dictionary<string, object> parameters = new Dictionary<string, object>();
                 // No query parameters are sent; the empty dictionary only fills the argument.
-                string json = REST.Get(URL, Username, Password, "", parameters, "JSON");
+                string json = REST.Get(RequestURL, Username, Password, "", parameters, "JSON");
 
                 dynamic TData = JsonConvert.DeserializeObject(json);
 

@@ -70,13 +70,14 @@ namespace ZenteRio.Transactional
         /// </summary>
         public string GetTransactionalStatsSummary()
         {
+            string RequestURL;
             if (string.IsNullOrEmpty(URL))
             {
                 return "URL Required.";
             }
             else
             {
-                URL = URL + "/api/" + Version + "/trans_stats_summaries";
+                RequestURL = URL + "/api/" + Version + "/trans_stats_summaries";
             }
             if (Username == "" || Password == "")
             {
@@ -92,7 +93,7 @@ namespace ZenteRio.Transactional
 
             // The raw response is returned to the caller whatever happens below. Parsed results go
             // only into ReturnData, and their status is set on each entry, not on this instance.
-            string rData = ZenteRio.Services.REST.Get(URL, Username, Password, this.TransactionID.ToString(), ZenteRio.Services.REST.DataType.JSON.ToString());
+            string rData = ZenteRio.Services.REST.Get(RequestURL, Username, Password, this.TransactionID.ToString(), ZenteRio.Services.REST.DataType.JSON.ToString());
             dynamic dobj = JsonConvert.DeserializeObject(rData);
 
             // ReturnData is replaced on every call, so entries from an earlier call are never
@@ -150,13 +151,14 @@ namespace ZenteRio.Transactional
         /// </summary>
         public string ListTransactionalStatsSummaries()
         {
+            string RequestURL;
             if (string.IsNullOrEmpty(URL))
             {
                 return "URL Required.";
             }
             else
             {
-                URL = URL + "/api/" + Version + "/trans_stats_summaries";
+                RequestURL = URL + "/api/" + Version + "/trans_stats_summaries";
             }
 
             Dictionary<string, object> parm = new Dictionary<string, object>();
@@ -175,9 +177,9 @@ namespace ZenteRio.Transactional
             {
                 foreach (KeyValuePair<string, OrderDirection> kvp in OrderBy)
                 {
-                    parm.Add("order", kvp.Key);
+                    parm.TryAdd("order", kvp.Key);
                     // The direction is added as the enum value, not as a string.
-                    parm.Add("direction", kvp.Value);
+                    parm.TryAdd("direction", kvp.Value);
                 }
             }
             // A day range takes precedence: when FilterDayBetween has entries, FilterDay is
@@ -187,9 +189,9 @@ namespace ZenteRio.Transactional
                 foreach (KeyValuePair<string, string> kvp in FilterDayBetween)
                 {
                     // The key is sent as the lower bound and the value as the upper bound of the
-                    // day filter.
-                    parm.Add("filters[day][gt]", kvp.Key);
-                    parm.Add("filters[day][lt]", kvp.Value);
+                    // day filter; only the first pair is sent.
+                    parm.TryAdd("filters[day][gt]", kvp.Key);
+                    parm.TryAdd("filters[day][lt]", kvp.Value);
                 }
             }
             else
@@ -213,7 +215,7 @@ namespace ZenteRio.Transactional
                 {
                 }
             }
-            string rData = ZenteRio.Services.REST.Get(URL, Username, Password, "", parm, ZenteRio.Services.REST.DataType.JSON.ToString());
+            string rData = ZenteRio.Services.REST.Get(RequestURL, Username, Password, "", parm, ZenteRio.Services.REST.DataType.JSON.ToString());
             // Parsing happens outside the try, so a response that is not a JSON object throws to
             // the caller.
             JObject jobj = JObject.Parse(rData);

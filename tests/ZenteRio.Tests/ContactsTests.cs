@@ -42,6 +42,9 @@ namespace ZenteRio.Tests
             Assert.Equal(Properties.MaritalStatus.single, contact.MaritalStatus);
             Assert.Equal(Properties.EmailFormat.html, contact.EmailFormat);
             Assert.Equal(Properties.EmailStatus.none, contact.EmailStatus);
+
+            reader.GetContact();
+            Assert.Equal(1, reader.ReturnData.Single().ContactID);
         }
 
         [Fact]
@@ -57,6 +60,9 @@ namespace ZenteRio.Tests
             update.UpdateContact();
 
             Assert.Equal("Levi & Co", update.ReturnData.Single().ContactCompanyName);
+            update.ContactTitle = "Dr";
+            update.UpdateContact();
+            Assert.Equal("Dr", update.ReturnData.Single().ContactTitle);
             Contacts.Contacts reader = Contact(4);
             reader.GetContact();
             Contacts.Contacts contact = reader.ReturnData.Single();
@@ -68,7 +74,7 @@ namespace ZenteRio.Tests
         }
 
         [Fact]
-        public void UpdateContactOfUnknownIdReturnsTheServiceError()
+        public void UnknownContactIdReturnsTheServiceError()
         {
             Contacts.Contacts update = Contact(999);
             update.ContactName = "Nobody";
@@ -77,6 +83,9 @@ namespace ZenteRio.Tests
 
             Assert.Equal("404", update.ReturnData.Single().TransactionStatusCode);
             Assert.Equal("Contact not found", update.ReturnData[0].TransactionStatus);
+            Contacts.Contacts reader = Contact(999);
+            reader.GetContact();
+            Assert.Equal("Contact not found", reader.ReturnData.Single().TransactionStatus);
         }
 
         [Fact]
@@ -145,6 +154,7 @@ namespace ZenteRio.Tests
             ListContacts.ListContacts show = Subscriptions(list);
             show.Filters.Add("email_status", "subscribed");
             show.OrderBy.Add("contact_id", ListContacts.ListContacts.OrderDirection.DESC);
+            show.OrderBy.Add("email_status", ListContacts.ListContacts.OrderDirection.ASC);
             show.ShowListSubscriptions();
 
             Assert.Equal(new int?[] { 3, 1 }, show.ReturnData.Select(s => s.ContactID));
@@ -210,10 +220,14 @@ namespace ZenteRio.Tests
             string reply = subscribe.CreateListSubscription();
 
             Assert.Contains("\"code\":404", reply);
-            Assert.Contains("Contact not found", reply);
+            Assert.Equal("Contact not found", subscribe.ReturnData.Single().TransactionStatus);
             ListContacts.ListContacts read = Subscriptions(list, 999);
             read.GetListSubscription();
             Assert.Equal("404", read.ReturnData.Single().TransactionStatusCode);
+            ListContacts.ListContacts show = Subscriptions(list);
+            show.Password = "wrong";
+            show.ShowListSubscriptions();
+            Assert.Equal("401", show.ReturnData.Single().TransactionStatusCode);
         }
     }
 }

@@ -55,6 +55,9 @@ namespace ZenteRio.Tests
             Assert.Equal(Email.MessageType.email, created.MessageTypes);
             Assert.Equal(Email.MessageStatusValues.composing, created.MessageStatus);
             Assert.Equal("Successful", created.TransactionStatus);
+
+            create.CreateEmail();
+            Assert.True(create.ReturnData.Single().MessageID > created.MessageID);
         }
 
         [Fact]
@@ -70,9 +73,13 @@ namespace ZenteRio.Tests
             create.MessageIsSendScheduled = Email.YesNoValue.yes;
             create.MessageSendSchedules = Email.MessageSendSchedule.weekly;
             create.MessagePriorityValues = Email.MessagePriority.high;
+            create.SendScheduleDate = 1800000000;
             create.CreateEmail();
 
-            Email read = Read(create.ReturnData[0].MessageID.Value);
+            Email reader = Client(create.ReturnData[0].MessageID);
+            reader.GetEmail();
+            reader.GetEmail();
+            Email read = reader.ReturnData.Single();
 
             Assert.Equal("Read me", read.MessageSubject);
             Assert.Equal("Desk", read.MessageFromName);
@@ -82,6 +89,7 @@ namespace ZenteRio.Tests
             Assert.Equal(Email.YesNoValue.no, read.MessagesTrackReads);
             Assert.Equal(Email.YesNoValue.yes, read.MessageIsSendScheduled);
             Assert.Equal(Email.MessageSendSchedule.weekly, read.MessageSendSchedules);
+            Assert.Equal(1800000000, read.SendScheduleDate);
             Assert.Equal(Email.MessagePriority.high, read.MessagePriorityValues);
             Assert.Equal(0, read.TotalSent);
         }
@@ -98,6 +106,7 @@ namespace ZenteRio.Tests
             create.FetchTextFromURL = Email.YesNoValue.yes;
             create.TextURLWhen = Email.FetchTextURLWhen.confirm;
             create.MessageIsSendScheduled = Email.YesNoValue.yes;
+            create.SendScheduleDate = 1800000000;
             create.MessagesEmbedImages = Email.YesNoValue.yes;
             create.InlineCss = Email.YesNoValue.no;
             create.MessagePriorityValues = Email.MessagePriority.low;
@@ -106,6 +115,8 @@ namespace ZenteRio.Tests
             Email lister = Client();
             lister.Limit = 2;
             lister.OrderBy.Add("id", Email.OrderDirection.DESC);
+            lister.OrderBy.Add("subject", Email.OrderDirection.ASC);
+            lister.ListEmails();
             lister.ListEmails();
 
             Assert.Equal(new[] { "Options", "Plain" }, lister.ReturnData.Select(e => e.MessageSubject));
@@ -118,6 +129,7 @@ namespace ZenteRio.Tests
             Assert.Equal(Email.FetchTextURLWhen.confirm, options.TextURLWhen);
             Assert.Equal(Email.FetchHTMLURLWhen.NA, options.HTMLURLWhen);
             Assert.Equal(Email.YesNoValue.yes, options.MessageIsSendScheduled);
+            Assert.Equal(1800000000, options.SendScheduleDate);
             Assert.Equal(Email.YesNoValue.no, options.MessageIsCopyText);
             Assert.Equal(Email.YesNoValue.yes, options.MessagesEmbedImages);
             Assert.Equal(Email.YesNoValue.no, options.InlineCss);
@@ -140,6 +152,9 @@ namespace ZenteRio.Tests
             Assert.Equal("Final", updated.MessageSubject);
             Assert.Equal(1800000000, updated.SendScheduleDate);
             Assert.Equal(0, updated.ApprovalDate);
+            update.MessageReplyEmail = "desk@example.com";
+            update.UpdateMail();
+            Assert.Equal("desk@example.com", update.ReturnData.Single().MessageReplyEmail);
             Email read = Read(id);
             Assert.Equal("Final", read.MessageSubject);
             Assert.Equal(Email.YesNoValue.yes, read.MessagesEmbedImages);
@@ -158,10 +173,12 @@ namespace ZenteRio.Tests
 
             Email send = Client(id);
             send.SendEmail();
+            send.SendEmail();
 
             Assert.Equal(id, send.ReturnData.Single().MessageID);
             Email read = Read(id);
             Assert.Equal(2, read.TotalSent);
+            Assert.True(read.SendDate > 0);
             Assert.Equal(Email.MessageStatusValues.sent, read.MessageStatus);
             Contacts.Contacts contact = new Contacts.Contacts { URL = Url, Username = User, Password = Pass, ContactID = 2 };
             contact.GetContact();

@@ -39,6 +39,9 @@ namespace ZenteRio.Tests
             Assert.Equal("owner@example.com", created.ListOwnerEmail);
             Assert.False(string.IsNullOrEmpty(created.Hash));
             Assert.Equal("10115", Read(created.ListId.Value).ListCompanyPostalCode);
+
+            list.CreateList();
+            Assert.True(list.ReturnData.Single().ListId > created.ListId);
         }
 
         [Fact]
@@ -66,6 +69,10 @@ namespace ZenteRio.Tests
             Assert.Equal(Lists.Lists.YesNoValue.YES, read.ListNotifyOwnerOnEmailSubscribe);
             Assert.Equal(Lists.Lists.YesNoValue.YES, read.ListAskForEmailUnsubscribeReason);
             Assert.Equal(Lists.Lists.YesNoValue.NO, read.SendUnsubscribeConfirmation);
+
+            update.ListName = "Again";
+            update.UpdateList();
+            Assert.Equal("Again", update.ReturnData.Single().ListName);
         }
 
         [Fact]
@@ -75,7 +82,11 @@ namespace ZenteRio.Tests
             Subscribe(id, 1, Status.subscribed);
             Subscribe(id, 2, Status.unconfirmed);
 
-            Lists.Lists read = Read(id);
+            Lists.Lists reader = Client(id);
+            reader.GetList();
+            reader.GetList();
+            Lists.Lists read = reader.ReturnData.Single();
+            Assert.Equal("OK", reader.TransactionStatus);
 
             Assert.Equal(id, read.ListId);
             Assert.Equal("Counted", read.ListName);
@@ -96,7 +107,9 @@ namespace ZenteRio.Tests
             lister.Limit = 2;
             lister.Page = 1;
             lister.OrderBy.Add("id", Lists.Lists.OrderDirection.DESC);
+            lister.OrderBy.Add("name", Lists.Lists.OrderDirection.ASC);
 
+            lister.ListLists();
             lister.ListLists();
 
             Assert.Equal("OK", lister.TransactionStatus);
@@ -149,6 +162,10 @@ namespace ZenteRio.Tests
             Assert.Equal("OK", merger.TransactionStatus);
             Assert.Equal(0, Read(from).EmailContacts);
             Assert.Equal(3, Read(into).EmailActiveContacts);
+            int other = NewList("Merge other");
+            Subscribe(other, 4, Status.subscribed);
+            merger.MergeList(other, into);
+            Assert.Equal(4, Read(into).EmailActiveContacts);
         }
 
         [Fact]

@@ -7,8 +7,7 @@ using Xunit;
 namespace ZenteRio.Tests
 {
     /// <summary>
-    /// Starts the stand-in server once on 127.0.0.1:80 (bulkListSubscriptions keeps only the
-    /// scheme and host of URL) for every test class in the collection.
+    /// Starts the stand-in server once on 127.0.0.1:80 for every test class in the collection.
     /// </summary>
     public sealed class StandInFixture : IDisposable
     {

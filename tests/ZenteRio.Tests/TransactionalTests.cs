@@ -62,6 +62,7 @@ namespace ZenteRio.Tests
             Settings settings = SettingsWithCallbacks();
 
             settings.CreateTransactionalSetting();
+            settings.CreateTransactionalSetting();
 
             Settings stored = settings.ReturnData.Single();
             Assert.Equal("Successful", stored.TransactionStatus);
@@ -71,6 +72,8 @@ namespace ZenteRio.Tests
             Assert.Equal("http://127.0.0.1:9/bounced", stored.CallbacksOnBouncedURL);
             Assert.Equal(Settings.YesNoValue.no, stored.TrackOpens);
             Assert.Equal(Settings.YesNoValue.no, stored.CallbacksOnClick);
+            settings.GetTransactionalSetting();
+            Assert.Equal("http://127.0.0.1:9/hook", settings.ReturnData.Single().CallbackURL);
         }
 
         [Fact]
@@ -79,6 +82,7 @@ namespace ZenteRio.Tests
             SettingsWithCallbacks().CreateTransactionalSetting();
             Settings reader = new Settings { URL = Url, Username = User, Password = Pass };
 
+            reader.GetTransactionalSetting();
             reader.GetTransactionalSetting();
 
             Settings read = reader.ReturnData.Single();
@@ -101,6 +105,8 @@ namespace ZenteRio.Tests
             Assert.Equal(200, sent.HTTPStatusCode);
             Assert.Equal(new[] { "a@example.com", "b@example.com" }, sent.NewTransactionID.Keys.OrderBy(k => k));
             Assert.Equal("b@example.com", ReadMail(sent.NewTransactionID["b@example.com"]).EmailSentTo);
+            mail.CreateTransactionalMail();
+            Assert.NotEqual(sent.NewTransactionID["a@example.com"], mail.ReturnData.Single().NewTransactionID["a@example.com"]);
         }
 
         [Fact]
@@ -112,6 +118,7 @@ namespace ZenteRio.Tests
             template.FromEmail.Add("shop@example.com", "Shop");
             template.Tags.Add("shop", "Corner Shop");
 
+            template.SendTransTemplate();
             template.SendTransTemplate();
 
             Mails sent = template.ReturnData.Single();
@@ -127,8 +134,11 @@ namespace ZenteRio.Tests
         {
             string id = Send(UniqueName("read"), "reader@example.com")["reader@example.com"];
 
-            Mails read = ReadMail(id);
+            Mails reader = new Mails { URL = Url, Username = User, Password = Pass, TransactionID = id };
+            reader.GetTransactionalMail();
+            reader.GetTransactionalMail();
 
+            Mails read = reader.ReturnData.Single();
             Assert.Equal("Successful", read.TransactionStatus);
             Assert.Equal(id, read.TransactionID);
             Assert.Equal("shop@example.com", read.EmailSentFrom);
@@ -160,6 +170,12 @@ namespace ZenteRio.Tests
             Assert.Contains("listed-1@example.com", list(m => m.FilterDayBetween.Add(one.DateSent - 60, one.DateSent + 60)));
             Assert.Empty(list(m => m.FilterDayBetween.Add(one.DateSent + 60, one.DateSent + 120)));
             Assert.Empty(list(m => m.OpensGT = 0));
+            Assert.Equal(new[] { "listed-2@example.com", "listed-1@example.com" }, list(m =>
+            {
+                m.GroupID = one.GroupID;
+                m.OrderBy.Add(Mails.OrderField.send_email_to, Mails.OrderDirection.DESC);
+                m.OrderBy.Add(Mails.OrderField.id, Mails.OrderDirection.ASC);
+            }));
         }
 
         [Fact]
@@ -169,6 +185,7 @@ namespace ZenteRio.Tests
             string id = Send(UniqueName("callback"), "called@example.com")["called@example.com"];
             CallbackEvents reader = new CallbackEvents { URL = Url, Username = User, Password = Pass, TransactionID = id };
 
+            reader.GetTransactionalCallbackEvent();
             reader.GetTransactionalCallbackEvent();
 
             CallbackEvents read = reader.ReturnData.Single();
@@ -187,6 +204,7 @@ namespace ZenteRio.Tests
             lister.OrderBy.Add("callback_event_id", CallbackEvents.OrderDirection.DESC);
 
             lister.ListTransactionalCallbackEvent();
+            lister.ListTransactionalCallbackEvent();
 
             Assert.Equal(id, lister.ReturnData.Single().CallbackEventTransID);
         }
@@ -199,6 +217,7 @@ namespace ZenteRio.Tests
             Mails mail = ReadMail(id);
             Groups reader = new Groups { URL = Url, Username = User, Password = Pass, GroupID = mail.GroupID };
 
+            reader.GetTransactionalGroup();
             reader.GetTransactionalGroup();
 
             Groups group = reader.ReturnData.Single();
@@ -218,7 +237,10 @@ namespace ZenteRio.Tests
             Send(name, "s1@example.com", "s2@example.com");
             Send(UniqueName("other"), "o1@example.com");
             Groups lister = new Groups { URL = Url, Username = User, Password = Pass, GroupName = name.Substring(3) };
+            lister.OrderBy.Add("id", Groups.OrderDirection.DESC);
+            lister.OrderBy.Add("name", Groups.OrderDirection.ASC);
 
+            lister.ListTransactionalGroups();
             lister.ListTransactionalGroups();
 
             Groups group = lister.ReturnData.Single();
@@ -232,6 +254,7 @@ namespace ZenteRio.Tests
             string id = Send(UniqueName("stats"), "st1@example.com", "st2@example.com")["st2@example.com"];
             StatsSummary reader = new StatsSummary { URL = Url, Username = User, Password = Pass, TransactionID = id };
 
+            reader.GetTransactionalStatsSummary();
             reader.GetTransactionalStatsSummary();
 
             StatsSummary summary = reader.ReturnData.Single();
@@ -251,11 +274,12 @@ namespace ZenteRio.Tests
                 StatsSummary lister = new StatsSummary { URL = Url, Username = User, Password = Pass, Limit = 1000 };
                 filter(lister);
                 lister.ListTransactionalStatsSummaries();
+                lister.ListTransactionalStatsSummaries();
                 return lister.ReturnData.Where(s => s.StatGroupID == group).ToArray();
             };
             string yesterday = DateTime.UtcNow.AddDays(-1).ToString("yyyy-MM-dd"), tomorrow = DateTime.UtcNow.AddDays(1).ToString("yyyy-MM-dd");
 
-            Assert.Equal("1", list(s => { }).Single().StatTotalSent);
+            Assert.Equal("1", list(s => { s.OrderBy.Add("tstat_id", StatsSummary.OrderDirection.DESC); s.OrderBy.Add("tstat_day", StatsSummary.OrderDirection.ASC); }).Single().StatTotalSent);
             Assert.Single(list(s => s.FilterDay = new ArrayList { yesterday, Today }));
             Assert.Empty(list(s => s.FilterDay = new ArrayList { yesterday }));
             Assert.Single(list(s => s.FilterDayBetween.Add(yesterday, tomorrow)));
