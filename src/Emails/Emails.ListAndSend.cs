@@ -65,9 +65,6 @@ namespace ZenteRio.Emails
                 ReturnData = new List<Emails>();
                 for(int i=0; i<itemsArray.Count; i++)
                 {
-                    JObject o = (JObject)itemsArray[i];
-                    JToken next = o.First;
-
                     Emails itm = new Emails();
 
                     itm.MessageID = (int?)_jsonData["collection"][i]["data"]["id"];
@@ -89,9 +86,7 @@ namespace ZenteRio.Emails
                     itm.MessageReplyEmail = (string)_jsonData["collection"][i]["data"]["reply_email"];
                     itm.HTMLOriginal = (string)_jsonData["collection"][i]["data"]["html_original"];
                     itm.TextOriginal = (string)_jsonData["collection"][i]["data"]["text_prepared"];
-                    // The NA initialisation is discarded, since TryParse always assigns its out
-                    // argument; on failure enumYesNo becomes the enum's default value.
-                    YesNoValue enumYesNo = YesNoValue.NA;                    
+                    YesNoValue enumYesNo;
                     if(Enum.TryParse<YesNoValue>(_jsonData["collection"][i]["data"]["is_html_fetch_from_url"].ToString().ToLower(), out enumYesNo))
                     {
                         itm.FetchHTMLFromURL = enumYesNo;    
@@ -102,7 +97,6 @@ namespace ZenteRio.Emails
                     {
                         itm.FetchHTMLURLWhenValue = enumFetchHTML;    
                     }
-                    enumYesNo = YesNoValue.NA;
                     if(Enum.TryParse<YesNoValue>(_jsonData["collection"][i]["data"]["is_text_fetch_from_url"].ToString().ToLower(), out enumYesNo))
                     {
                         itm.FetchTextFromURL = enumYesNo;    
@@ -113,7 +107,6 @@ namespace ZenteRio.Emails
                     {
                         itm.FetchTextURLWhenValue = enumFetchTextURLWhen;    
                     }
-                    enumYesNo = YesNoValue.NA;
                     if(Enum.TryParse<YesNoValue>(_jsonData["collection"][i]["data"]["is_copy_text_auto"].ToString().ToLower(), out enumYesNo))
                     {
                         itm.MessageIsCopyText = enumYesNo;    
@@ -124,7 +117,6 @@ namespace ZenteRio.Emails
                     // Dates are read as nullable ints, so a JSON null gives null and a value
                     // outside the int range makes the cast throw.
                     itm.DateCreated = (int?)_jsonData["collection"][i]["data"]["create_date"];
-                    enumYesNo = YesNoValue.NA;
                     if(Enum.TryParse<YesNoValue>(_jsonData["collection"][i]["data"]["is_scheduled"].ToString().ToLower(), out enumYesNo))
                     {
                         itm.MessageIsSendScheduled = enumYesNo;    
@@ -136,7 +128,6 @@ namespace ZenteRio.Emails
                         itm.MessageSendScheduleValue = enumSchedule;    
                     }
                     itm.SendDate = (int?)_jsonData["collection"][i]["data"]["send_date"];
-                    enumYesNo = YesNoValue.NA;
                     if(Enum.TryParse<YesNoValue>(_jsonData["collection"][i]["data"]["approval_required"].ToString().ToLower(), out enumYesNo))
                     {
                         itm.MessageApprovalRequired = enumYesNo;    
@@ -145,32 +136,26 @@ namespace ZenteRio.Emails
                     itm.MessageApprovalName = (string)_jsonData["collection"][i]["data"]["approval_name"];
                     itm.MessageApprovalEmail = (string)_jsonData["collection"][i]["data"]["approval_email"];
                     itm.ApprovalDate = (int?)_jsonData["collection"][i]["data"]["approval_date"];
-                    enumYesNo = YesNoValue.NA;
                     if(Enum.TryParse<YesNoValue>(_jsonData["collection"][i]["data"]["inline_css"].ToString().ToLower(), out enumYesNo))
                     {
                         itm.InlineCss = enumYesNo;    
                     }
-                    enumYesNo = YesNoValue.NA;
                     if(Enum.TryParse<YesNoValue>(_jsonData["collection"][i]["data"]["embed_images"].ToString().ToLower(), out enumYesNo))
                     {
                         itm.MessagesEmbedImages = enumYesNo;    
                     }
-                    enumYesNo = YesNoValue.NA;
                     if(Enum.TryParse<YesNoValue>(_jsonData["collection"][i]["data"]["track_links"].ToString().ToLower(), out enumYesNo))
                     {
                         itm.TrackLinks = enumYesNo;    
                     }
-                    enumYesNo = YesNoValue.NA;
                     if(Enum.TryParse<YesNoValue>(_jsonData["collection"][i]["data"]["track_reads"].ToString().ToLower(), out enumYesNo))
                     {
                         itm.MessagesTrackReads = enumYesNo;    
                     }
-                    enumYesNo = YesNoValue.NA;
                     if(Enum.TryParse<YesNoValue>(_jsonData["collection"][i]["data"]["insert_unsubscribe_link"].ToString().ToLower(), out enumYesNo))
                     {
                         itm.MessagesInsertUnsubscribeLinks = enumYesNo;    
                     }
-                    enumYesNo = YesNoValue.NA;
                     if(Enum.TryParse<YesNoValue>(_jsonData["collection"][i]["data"]["include_analytics"].ToString().ToLower(), out enumYesNo))
                     {
                         itm.MessagesIncludeAnalytics = enumYesNo;    

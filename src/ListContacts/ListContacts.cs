@@ -301,8 +301,6 @@ namespace ZenteRio.ListContacts
 
             for (int i = 0; i < values.Count; i++)
             {
-                JObject a = (JObject)values[i];
-                JToken next = a.First;
                 ListContacts lb = new ListContacts();
                 // A record that fails any cast or lookup is skipped without notice. The record
                 // count in ReturnData can therefore be lower than the response's.
@@ -321,9 +319,6 @@ namespace ZenteRio.ListContacts
                     {
                         lb.EmailStatus = tryParse;
                     }
-                    // The variable is reset so an email status cannot carry over when mobile
-                    // parsing fails.
-                    tryParse = StatusValues.NA;
                     if (Enum.TryParse(o["collection"][i]["data"]["mobile_status"].ToString().ToLower(),
                                      out tryParse))
                     {
@@ -337,10 +332,6 @@ namespace ZenteRio.ListContacts
 
                     lb.TransactionStatus = "Success";
                     ReturnData.Add(lb);
-                    while (next != null)
-                    {
-                        next = next.Next;
-                    }
                 }
                 catch { }
             }

@@ -156,9 +156,6 @@ namespace ZenteRio.Transactional
                 //Here we want to get the initial message out of the json.
                 for (int i = 0; i < collection.Count; i++)
                 {
-                    JObject content = (JObject)collection[i];
-                    JToken test = content.First;
-
                     CallbackEvents jsonConv = new CallbackEvents();
                     // If a row fails partway through, rows already added stay in ReturnData and
                     // the Error row is appended after them.

@@ -222,9 +222,6 @@ namespace ZenteRio.Transactional
 
                 for (int i = 0; i < collection.Count; i++)
                 {
-                    var next = (JObject)collection[i];
-                    var first = next.First;
-
                     Groups Groups1 = new Groups();
                     Groups1.GroupID = (int?)o["collection"][i]["data"]["id"];
                     Groups1.GroupHash = (string)o["collection"][i]["data"]["hash"];

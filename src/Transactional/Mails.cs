@@ -289,9 +289,6 @@ namespace ZenteRio.Transactional
                 
                 for (int i = 0; i < resultsObjectArray.Count; i++)
                 {
-                    JObject innerJObject = (JObject)resultsObjectArray[i];
-                    JToken file = innerJObject.First;
-
                     Mails DataReturned = new Mails();
 
                     try

@@ -227,9 +227,6 @@ namespace ZenteRio.Transactional
             {
                 for (int i = 0; i < a.Count; i++)
                 {
-                    var o = (JObject)a[i];
-                    var prop = o.First;
-
                     StatsSummary ss = new StatsSummary();
                     // Each field is read from the "data" object of the item. A missing field casts
                     // to null rather than throwing.
