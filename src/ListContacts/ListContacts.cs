@@ -346,7 +346,7 @@ namespace ZenteRio.ListContacts
             string host = myUri.Authority;
             // The list in the path comes from this object's ListID, not from the entries in the
             // batch.
-            string RequestURL = myUri.Scheme + Uri.SchemeDelimiter + host.ToString() + "/api/2.0/list_subscriptions/" + ListID.ToString() + "/bulk";
+            string RequestURL = myUri.Scheme + Uri.SchemeDelimiter + host + "/api/" + Version + "/list_subscriptions/" + ListID.ToString() + "/bulk";
             // Each contact is keyed by a 1-based counter. Two contacts give
             // {"subscriptions":{"1":{...},"2":{...}}}.
             int counter =1;

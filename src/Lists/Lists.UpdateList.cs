@@ -133,21 +133,21 @@ namespace ZenteRio.Lists
 
                     #region Settings
 
-                    // Comparing the values as ints treats NA as "omit". Only explicit
-                    // Yes or No values are sent to the service.
-                    if (!((int)ListNotifyOwnerOnEmailSubscribe).Equals((int)YesNoValue.NA))
+                    // NA means "omit". Only explicit Yes or No values are sent to the
+                    // service.
+                    if (ListNotifyOwnerOnEmailSubscribe != YesNoValue.NA)
                     {
                         dataparams.Add("notify_owner_on_list_subscribe", ListNotifyOwnerOnEmailSubscribe);
                     }
-                    if (!((int)ListNotifyOwnerOnEmailUnsubscribe).Equals((int)YesNoValue.NA))
+                    if (ListNotifyOwnerOnEmailUnsubscribe != YesNoValue.NA)
                     {
                         dataparams.Add("notify_owner_on_list_unsubscribe", ListNotifyOwnerOnEmailUnsubscribe);
                     }
-                    if (!((int)ListAskForEmailUnsubscribeReason).Equals((int)YesNoValue.NA))
+                    if (ListAskForEmailUnsubscribeReason != YesNoValue.NA)
                     {
                         dataparams.Add("ask_for_unsubscribe_reason", ListAskForEmailUnsubscribeReason);
                     }
-                    if (!((int)SendUnsubscribeConfirmation).Equals((int)YesNoValue.NA))
+                    if (SendUnsubscribeConfirmation != YesNoValue.NA)
                     {
                         dataparams.Add("send_unsubscribe_confirmation", SendUnsubscribeConfirmation);
                     }

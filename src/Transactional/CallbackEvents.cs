@@ -68,7 +68,7 @@ namespace ZenteRio.Transactional
             }
 
             // The transaction ID is passed as the resource identifier of the GET.
-            var jsonRaw = ZenteRio.Services.REST.Get(RequestURL, this.Username, this.Password, this.TransactionID.ToString(), "JSON");
+            var jsonRaw = ZenteRio.Services.REST.Get(RequestURL, this.Username, this.Password, this.TransactionID, "JSON");
 
             // Invalid JSON throws here, outside the try, so it reaches the caller.
             dynamic result = JsonConvert.DeserializeObject(jsonRaw);

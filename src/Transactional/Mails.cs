@@ -135,7 +135,7 @@ namespace ZenteRio.Transactional
 
             // The transaction id is passed as the resource identifier, so the request goes to the
             // single-mail endpoint under trans_mails.
-            string ReturnFromService = REST.Get(RequestURL, Username, Password, TransactionID.ToString(), "JSON");
+            string ReturnFromService = REST.Get(RequestURL, Username, Password, TransactionID, "JSON");
 
             dynamic json = JsonConvert.DeserializeObject(ReturnFromService);
             Mails DataReturned = new Mails();

@@ -93,7 +93,7 @@ namespace ZenteRio.Transactional
 
             // The raw response is returned to the caller whatever happens below. Parsed results go
             // only into ReturnData, and their status is set on each entry, not on this instance.
-            string rData = ZenteRio.Services.REST.Get(RequestURL, Username, Password, this.TransactionID.ToString(), ZenteRio.Services.REST.DataType.JSON.ToString());
+            string rData = ZenteRio.Services.REST.Get(RequestURL, Username, Password, this.TransactionID, ZenteRio.Services.REST.DataType.JSON.ToString());
             dynamic dobj = JsonConvert.DeserializeObject(rData);
 
             // ReturnData is replaced on every call, so entries from an earlier call are never
