@@ -227,7 +227,7 @@ namespace ZenteRio.Emails
             }
             string RequestURL = this.URL + "/api/" + Version + "/email_actions/send";
 
-    	    if (Username == "" || Password == "") 
+            if (Username == "" || Password == "")
             {
                 return "Username and Password are required.";
             }
@@ -250,32 +250,32 @@ namespace ZenteRio.Emails
             // A response without "item" throws when binding the dynamic member, and that exception
             // is what routes the result into the error branch.
             try
-        		{
-                                // The id is taken from item.id in the send response, not copied
-                                // from the request's MessageID.
-                                ret.MessageID = _jsonReturn.item.id;
-                                ret.TransactionStatus = "Successful";
-        			ReturnData.Add(ret);
-        		}
-        		catch (Exception ex)
-        		{
-                    // If the response has neither "item" nor "error", the exception text is the
-                    // status.
-                    try
-                    {
-                        ret.TransactionStatusCode = _jsonReturn.error.code;
-                        ret.TransactionStatus = _jsonReturn.error.message;
-                        ret.TransactionStatusAdditional = _jsonReturn.error.additional;
-                    }
-                    catch
-                    {
-                        ret.TransactionStatus = ex.Message;
-                    }
-                    ReturnData.Add(ret);
-        		}
+            {
+                // The id is taken from item.id in the send response, not copied
+                // from the request's MessageID.
+                ret.MessageID = _jsonReturn.item.id;
+                ret.TransactionStatus = "Successful";
+                ReturnData.Add(ret);
+            }
+            catch (Exception ex)
+            {
+                // If the response has neither "item" nor "error", the exception text is the
+                // status.
+                try
+                {
+                    ret.TransactionStatusCode = _jsonReturn.error.code;
+                    ret.TransactionStatus = _jsonReturn.error.message;
+                    ret.TransactionStatusAdditional = _jsonReturn.error.additional;
+                }
+                catch
+                {
+                    ret.TransactionStatus = ex.Message;
+                }
+                ReturnData.Add(ret);
+            }
             return _returnString;
-        #endregion
         }
+        #endregion
 
     }
 }

@@ -302,7 +302,6 @@ namespace ZenteRio.Emails
 
                 NewEmails.MessageCharacterSet = JSONData.item.character_set;
                 NewEmails.ReturnMessageEncoding = JSONData.item.encoding;
-                NewEmails.MessageStatus = JSONData.item.status;
 
                 // "Successful" is set only on the returned object; this instance's
                 // TransactionStatus still holds the REST status read above.

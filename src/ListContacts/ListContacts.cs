@@ -20,7 +20,8 @@ namespace ZenteRio.ListContacts
             confirmed,
             unconfirmed,
             forwarded
-        } public StatusValues EmailStatus;
+        }
+        public StatusValues EmailStatus;
         public StatusValues MobileStatus;
 
         public enum OrderDirection

@@ -155,7 +155,7 @@ namespace ZenteRio.Transactional
                     mydata.TransactionStatusAdditional = results.original_message;
                     ReturnData.Add(mydata);
                 }
-                catch { ;}
+                catch { }
             }
             // The raw JSON reply is returned in every case that reaches the request; the parsed
             // result is only in ReturnData.
@@ -262,7 +262,7 @@ namespace ZenteRio.Transactional
                     Groups1.TransactionStatusAdditional = "No transactional groups to display";
                     ReturnData.Add(Groups1);
                 }
-                catch { ;}
+                catch { }
 
             }
             return rData;

@@ -474,59 +474,55 @@ namespace ZenteRio.Transactional
             // appended to the name, e.g. "report" with "C:\\a.pdf" gives "report.pdf".
             foreach (KeyValuePair<string, string> pair in Attachments)
             {
-                { 
-                    try
-                    {
-                        byte[] bytes = System.IO.File.ReadAllBytes(pair.Value);
-                        String file = Convert.ToBase64String(bytes);
-                        System.IO.FileInfo file_info = new System.IO.FileInfo(pair.Value);
-                        // index is shared with the embedded images loop below, so images continue
-                        // the numbering after attachments; with two attachments the first image is
-                        // attachments[2].
-                        ExtraRequestParams.Add("attachments[" + index + "][filename]", pair.Key + file_info.Extension);
-                        ExtraRequestParams.Add("attachments[" + index + "][data]", file);
-                        index++;
-                    }
-                    catch
-                    {
-                        // A file that cannot be read aborts the whole call before anything is
-                        // posted, and the returned text is plain, not JSON.
-                        Mails ErrorReturned = new Mails();
-                        ReturnData = new List<Mails>();
-                        ErrorReturned.TransactionStatus = "Error";
-                        ErrorReturned.TransactionStatusAdditional = "An error occurred, please check that all the files exist, and security settings are correct.";
-                        ReturnData.Add(ErrorReturned);
-                        return "An error occurred, please check that all the files exist, and security settings are correct.";
-                    }
+                try
+                {
+                    byte[] bytes = System.IO.File.ReadAllBytes(pair.Value);
+                    String file = Convert.ToBase64String(bytes);
+                    System.IO.FileInfo file_info = new System.IO.FileInfo(pair.Value);
+                    // index is shared with the embedded images loop below, so images continue
+                    // the numbering after attachments; with two attachments the first image is
+                    // attachments[2].
+                    ExtraRequestParams.Add("attachments[" + index + "][filename]", pair.Key + file_info.Extension);
+                    ExtraRequestParams.Add("attachments[" + index + "][data]", file);
+                    index++;
+                }
+                catch
+                {
+                    // A file that cannot be read aborts the whole call before anything is
+                    // posted, and the returned text is plain, not JSON.
+                    Mails ErrorReturned = new Mails();
+                    ReturnData = new List<Mails>();
+                    ErrorReturned.TransactionStatus = "Error";
+                    ErrorReturned.TransactionStatusAdditional = "An error occurred, please check that all the files exist, and security settings are correct.";
+                    ReturnData.Add(ErrorReturned);
+                    return "An error occurred, please check that all the files exist, and security settings are correct.";
                 }
             }
 
             // setup embedded images
             foreach (KeyValuePair<string, string> pair in EmbeddedImages)
             {
-                { 
-                    try
-                    {
-                        byte[] bytes = System.IO.File.ReadAllBytes(pair.Value);
-                        String file = Convert.ToBase64String(bytes);
-                        System.IO.FileInfo file_info = new System.IO.FileInfo(pair.Value);
-                        // Embedded images get a generated name from their slot, e.g. slot 2 with a
-                        // .png file gives "default2.png"; the dictionary key becomes the content
-                        // id the HTML refers to.
-                        ExtraRequestParams.Add("attachments[" + index + "][filename]", "default" + index.ToString() + file_info.Extension);
-                        ExtraRequestParams.Add("attachments[" + index + "][data]", file);
-                        ExtraRequestParams.Add("attachments[" + index + "][content_id]", pair.Key);
-                        index++;
-                    }
-                    catch
-                    {
-                        Mails ErrorReturned = new Mails();
-                        ReturnData = new List<Mails>();
-                        ErrorReturned.TransactionStatus = "Error";
-                        ErrorReturned.TransactionStatusAdditional = "An error occurred, please check that all the files exist, and security settings are correct.";
-                        ReturnData.Add(ErrorReturned);
-                        return "An error occurred, please check that all the files exist, and security settings are correct.";
-                    }
+                try
+                {
+                    byte[] bytes = System.IO.File.ReadAllBytes(pair.Value);
+                    String file = Convert.ToBase64String(bytes);
+                    System.IO.FileInfo file_info = new System.IO.FileInfo(pair.Value);
+                    // Embedded images get a generated name from their slot, e.g. slot 2 with a
+                    // .png file gives "default2.png"; the dictionary key becomes the content
+                    // id the HTML refers to.
+                    ExtraRequestParams.Add("attachments[" + index + "][filename]", "default" + index.ToString() + file_info.Extension);
+                    ExtraRequestParams.Add("attachments[" + index + "][data]", file);
+                    ExtraRequestParams.Add("attachments[" + index + "][content_id]", pair.Key);
+                    index++;
+                }
+                catch
+                {
+                    Mails ErrorReturned = new Mails();
+                    ReturnData = new List<Mails>();
+                    ErrorReturned.TransactionStatus = "Error";
+                    ErrorReturned.TransactionStatusAdditional = "An error occurred, please check that all the files exist, and security settings are correct.";
+                    ReturnData.Add(ErrorReturned);
+                    return "An error occurred, please check that all the files exist, and security settings are correct.";
                 }
             }
 
@@ -561,7 +557,6 @@ namespace ZenteRio.Transactional
                 // The transaction_id data object is re-read as a string-to-string map, so any
                 // non-string shape there throws and the call is recorded as an error.
                 DataReturned.NewTransactionID = JsonConvert.DeserializeObject<Dictionary<string, string>>(json.collection.transaction_id.data.ToString());
-                DataReturned.HTTPStatusCode = 0;
                 DataReturned.TransactionStatus = "Successful";
                 // The status code is read after "Successful" is set; if the reply has no status
                 // object this throws and the record falls to the error branch with its status
@@ -659,25 +654,23 @@ namespace ZenteRio.Transactional
             // are not handled by this method.
             foreach (KeyValuePair<string, string> pair in Attachments)
             {
+                try
                 {
-                    try
-                    {
-                        byte[] bytes = System.IO.File.ReadAllBytes(pair.Value);
-                        String file = Convert.ToBase64String(bytes);
-                        System.IO.FileInfo file_info = new System.IO.FileInfo(pair.Value);
-                        ExtraRequestParams.Add("attachments[" + index + "][filename]", pair.Key + file_info.Extension);
-                        ExtraRequestParams.Add("attachments[" + index + "][data]", file);
-                        index++;
-                    }
-                    catch
-                    {
-                        Mails ErrorReturned = new Mails();
-                        ReturnData = new List<Mails>();
-                        ErrorReturned.TransactionStatus = "Error";
-                        ErrorReturned.TransactionStatusAdditional = "An error occurred, please check that all the files exist, and security settings are correct.";
-                        ReturnData.Add(ErrorReturned);
-                        return "An error occurred, please check that all the files exist, and security settings are correct.";
-                    }
+                    byte[] bytes = System.IO.File.ReadAllBytes(pair.Value);
+                    String file = Convert.ToBase64String(bytes);
+                    System.IO.FileInfo file_info = new System.IO.FileInfo(pair.Value);
+                    ExtraRequestParams.Add("attachments[" + index + "][filename]", pair.Key + file_info.Extension);
+                    ExtraRequestParams.Add("attachments[" + index + "][data]", file);
+                    index++;
+                }
+                catch
+                {
+                    Mails ErrorReturned = new Mails();
+                    ReturnData = new List<Mails>();
+                    ErrorReturned.TransactionStatus = "Error";
+                    ErrorReturned.TransactionStatusAdditional = "An error occurred, please check that all the files exist, and security settings are correct.";
+                    ReturnData.Add(ErrorReturned);
+                    return "An error occurred, please check that all the files exist, and security settings are correct.";
                 }
             }
 
