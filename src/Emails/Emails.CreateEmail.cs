@@ -23,11 +23,11 @@ namespace ZenteRio.Emails
             // the return string, so callers reading either see the failure.
             if (string.IsNullOrEmpty(ListIDs))
             {
-                Emails E = new Emails();
+                Emails ErrorEmail = new Emails();
                 ReturnData = new List<Emails>();
                 TransactionStatus = "At least one list ID must be supplied";
-                E.TransactionStatus = "At least one list ID must be supplied";
-                ReturnData.Add(E);
+                ErrorEmail.TransactionStatus = "At least one list ID must be supplied";
+                ReturnData.Add(ErrorEmail);
                 return "Error occurred";
             }
 
@@ -112,21 +112,21 @@ namespace ZenteRio.Emails
                 try
                 {
                     Byte[] fileBytes = System.IO.File.ReadAllBytes(a.Value);
-                    string _64base = Convert.ToBase64String(fileBytes);
+                    string base64 = Convert.ToBase64String(fileBytes);
                     System.IO.FileInfo fi = new System.IO.FileInfo(a.Value);
                     // The sent filename is the dictionary key plus the source file's extension,
                     // e.g. key "report" with path "C:\a\q1.pdf" becomes "report.pdf".
                     Data.Add("files[" + i + "][filename]", a.Key + fi.Extension);
-                    Data.Add("files[" + i + "][content]", _64base);
+                    Data.Add("files[" + i + "][content]", base64);
                     i += 1;
                 }
                 catch
                 {
-                    Emails E = new Emails();
+                    Emails ErrorEmail = new Emails();
                     ReturnData = new List<Emails>();
-                    E.TransactionStatus = "Error";
-                    E.TransactionStatusAdditional = "An error occurred, please check that all the files exist, and security settings are correct.";
-                    ReturnData.Add(E);
+                    ErrorEmail.TransactionStatus = "Error";
+                    ErrorEmail.TransactionStatusAdditional = "An error occurred, please check that all the files exist, and security settings are correct.";
+                    ReturnData.Add(ErrorEmail);
                     return "An error occurred, please check that all the files exist, and security settings are correct.";
                 }
             }
@@ -135,7 +135,7 @@ namespace ZenteRio.Emails
             // read right after this call before another request replaces it.
             string JSON = Services.REST.Post(RequestURL, Username, Password, Data, "JSON");
             TransactionStatus = Services.REST.RESTStatus;
-            Emails ee = new Emails();
+            Emails EmailData = new Emails();
             ReturnData = new List<Emails>();
             if (TransactionStatus == "OK")
             {
@@ -146,42 +146,42 @@ namespace ZenteRio.Emails
                 // is absent, which moves control to the error branch.
                 try
                 {
-                    ee.MessageID = data.item.id;
-                    ee.Hash = data.item.hash;
-                    ee.MessageTypes = data.item.type;
-                    ee.MessageSubject = data.item.subject;
-                    ee.MessageFromEmail = data.item.from_email;
-                    ee.MessageReplyEmail = data.item.reply_email;
-                    ee.HTMLOriginal = data.item.html_original;
-                    ee.TextOriginal = data.item.text_prepared;
-                    ee.MessageIsCopyText = data.item.is_copy_text_auto;
-                    ee.DateCreated = data.item.create_date;
-                    ee.MessageStatus = data.item.status;
-                    ee.TransactionStatus = "Successful";
-                    ReturnData.Add(ee);
+                    EmailData.MessageID = data.item.id;
+                    EmailData.Hash = data.item.hash;
+                    EmailData.MessageTypes = data.item.type;
+                    EmailData.MessageSubject = data.item.subject;
+                    EmailData.MessageFromEmail = data.item.from_email;
+                    EmailData.MessageReplyEmail = data.item.reply_email;
+                    EmailData.HTMLOriginal = data.item.html_original;
+                    EmailData.TextOriginal = data.item.text_prepared;
+                    EmailData.MessageIsCopyText = data.item.is_copy_text_auto;
+                    EmailData.DateCreated = data.item.create_date;
+                    EmailData.MessageStatus = data.item.status;
+                    EmailData.TransactionStatus = "Successful";
+                    ReturnData.Add(EmailData);
                 }
                 catch (Exception ex)
                 {
                     // If the reply has neither item nor error, the exception text is the status.
                     try
                     {
-                        ee.TransactionStatusCode = data.error.code;
-                        ee.TransactionStatus = data.error.message;
+                        EmailData.TransactionStatusCode = data.error.code;
+                        EmailData.TransactionStatus = data.error.message;
                     }
                     catch
                     {
-                        ee.TransactionStatus = ex.Message;
+                        EmailData.TransactionStatus = ex.Message;
                     }
                     try
                     {
                         // The additional error detail is optional in the reply, so its absence is
                         // ignored rather than discarding the code and message already read.
-                        ee.TransactionStatusAdditional = data.error.additional;
+                        EmailData.TransactionStatusAdditional = data.error.additional;
                     }
                     catch
                     {
                     }
-                    ReturnData.Add(ee);
+                    ReturnData.Add(EmailData);
                 }
             }
             // The raw JSON reply is returned in every path that reaches the post, whether or not

@@ -163,22 +163,22 @@ namespace ZenteRio.Lists
                         // Any reply without an "item" object, such as an error body, throws while
                         // its members are read. That lands in the catch, and ReturnData is left
                         // either unchanged or as a new empty list.
-                        dynamic stuff = JsonConvert.DeserializeObject(data);
+                        dynamic reply = JsonConvert.DeserializeObject(data);
 
-                        Lists s = new Lists();
+                        Lists list = new Lists();
                         ReturnData = new List<Lists>();
 
-                        s.ListId = stuff.item.id;
-                        s.CustomerID = stuff.item.customer_id;
-                        s.Hash = stuff.item.hash;
-                        s.ListName = stuff.item.name;
-                        s.ListPublicName = stuff.item.public_name;
-                        s.ListOwnerEmail = stuff.item.owner_email;
+                        list.ListId = reply.item.id;
+                        list.CustomerID = reply.item.customer_id;
+                        list.Hash = reply.item.hash;
+                        list.ListName = reply.item.name;
+                        list.ListPublicName = reply.item.public_name;
+                        list.ListOwnerEmail = reply.item.owner_email;
                         // This marks a successful parse on the returned copy only, while the outer
                         // TransactionStatus keeps the REST status.
-                        s.TransactionStatus = "Successful";
+                        list.TransactionStatus = "Successful";
 
-                        ReturnData.Add(s);
+                        ReturnData.Add(list);
                     }
                     catch (Exception ex)
                     {

@@ -222,45 +222,45 @@ namespace ZenteRio.Transactional
 
                 for (int i = 0; i < collection.Count; i++)
                 {
-                    Groups Groups1 = new Groups();
-                    Groups1.GroupID = (int?)o["collection"][i]["data"]["id"];
-                    Groups1.GroupHash = (string)o["collection"][i]["data"]["hash"];
+                    Groups thisGroup = new Groups();
+                    thisGroup.GroupID = (int?)o["collection"][i]["data"]["id"];
+                    thisGroup.GroupHash = (string)o["collection"][i]["data"]["hash"];
                     // A missing or null value makes the (int) cast throw; only GroupID is read as
                     // int? and can be null.
-                    Groups1.CreateDate = (int)o["collection"][i]["data"]["create_date"];
-                    Groups1.LastSendDate = (int)o["collection"][i]["data"]["last_send_date"];
-                    Groups1.GroupName = (string)o["collection"][i]["data"]["name"];
-                    Groups1.TotalQueued = (int)o["collection"][i]["data"]["total_queued"];
-                    Groups1.TotalSent = (int)o["collection"][i]["data"]["total_sent"];
-                    Groups1.TotalFailed = (int)o["collection"][i]["data"]["total_failed"];
-                    Groups1.TotalOpens = (int)o["collection"][i]["data"]["total_opens"];
-                    Groups1.TotalOpensUnique = (int)o["collection"][i]["data"]["total_opens_unique"];
-                    Groups1.TotalOpensInferred = (int)o["collection"][i]["data"]["total_opens_inferred"];
-                    Groups1.TotalBounces = (int)o["collection"][i]["data"]["total_bounces"];
-                    Groups1.BounceHardCount = (int)o["collection"][i]["data"]["bounce_hard_count"];
-                    Groups1.BounceSoftCount = (int)o["collection"][i]["data"]["bounce_soft_count"];
-                    Groups1.BouncePolicyCount = (int)o["collection"][i]["data"]["bounce_policy_count"];
-                    Groups1.BounceBlacklistCount = (int)o["collection"][i]["data"]["bounce_blacklist_count"];
-                    Groups1.BounceAutoresponderCount = (int)o["collection"][i]["data"]["bounce_autoresponder_count"];
-                    Groups1.BounceUnidentifiedCount = (int)o["collection"][i]["data"]["bounce_unidentified_count"];
+                    thisGroup.CreateDate = (int)o["collection"][i]["data"]["create_date"];
+                    thisGroup.LastSendDate = (int)o["collection"][i]["data"]["last_send_date"];
+                    thisGroup.GroupName = (string)o["collection"][i]["data"]["name"];
+                    thisGroup.TotalQueued = (int)o["collection"][i]["data"]["total_queued"];
+                    thisGroup.TotalSent = (int)o["collection"][i]["data"]["total_sent"];
+                    thisGroup.TotalFailed = (int)o["collection"][i]["data"]["total_failed"];
+                    thisGroup.TotalOpens = (int)o["collection"][i]["data"]["total_opens"];
+                    thisGroup.TotalOpensUnique = (int)o["collection"][i]["data"]["total_opens_unique"];
+                    thisGroup.TotalOpensInferred = (int)o["collection"][i]["data"]["total_opens_inferred"];
+                    thisGroup.TotalBounces = (int)o["collection"][i]["data"]["total_bounces"];
+                    thisGroup.BounceHardCount = (int)o["collection"][i]["data"]["bounce_hard_count"];
+                    thisGroup.BounceSoftCount = (int)o["collection"][i]["data"]["bounce_soft_count"];
+                    thisGroup.BouncePolicyCount = (int)o["collection"][i]["data"]["bounce_policy_count"];
+                    thisGroup.BounceBlacklistCount = (int)o["collection"][i]["data"]["bounce_blacklist_count"];
+                    thisGroup.BounceAutoresponderCount = (int)o["collection"][i]["data"]["bounce_autoresponder_count"];
+                    thisGroup.BounceUnidentifiedCount = (int)o["collection"][i]["data"]["bounce_unidentified_count"];
                     // The click totals are read as strings, unlike the other counts, which are
                     // ints.
-                    Groups1.TotalLinkClicks = (string)o["collection"][i]["data"]["trans_group_total_link_clicks"];
-                    Groups1.TotalLinkClicksUnique = (string)o["collection"][i]["data"]["trans_group_total_link_clicks_unique"];
-                    Groups1.TransactionStatus = "Successful";
-                    ReturnData.Add(Groups1);
+                    thisGroup.TotalLinkClicks = (string)o["collection"][i]["data"]["trans_group_total_link_clicks"];
+                    thisGroup.TotalLinkClicksUnique = (string)o["collection"][i]["data"]["trans_group_total_link_clicks_unique"];
+                    thisGroup.TransactionStatus = "Successful";
+                    ReturnData.Add(thisGroup);
                 }
             }
             catch
             {
                 try
                 {
-                    Groups Groups1 = new Groups();
-                    Groups1.TransactionStatus = "Error";
+                    Groups thisGroup = new Groups();
+                    thisGroup.TransactionStatus = "Error";
                     // This fixed message is used for any parse failure, not only for an empty
                     // list.
-                    Groups1.TransactionStatusAdditional = "No transactional groups to display";
-                    ReturnData.Add(Groups1);
+                    thisGroup.TransactionStatusAdditional = "No transactional groups to display";
+                    ReturnData.Add(thisGroup);
                 }
                 catch { }
 

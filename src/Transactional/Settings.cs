@@ -104,45 +104,45 @@ namespace ZenteRio.Transactional
                 // The reply is read as a dynamic object; a missing member or a value that cannot
                 // convert to the target property type throws at the assignment and lands in the
                 // catch below.
-                dynamic TData = JsonConvert.DeserializeObject(json);
+                dynamic reply = JsonConvert.DeserializeObject(json);
 
 
-                Settings IData = new Settings();
+                Settings setting = new Settings();
                 // ReturnData is replaced on each call, so after a reply it holds exactly one
                 // entry.
                 ReturnData = new List<Settings>();
                 try
                 {
-                    IData.ID = TData.item.id;
-                    IData.CallbacksEnabled = TData.item.callbacks_enabled;
-                    IData.CallbackURL = TData.item.callbacks_url;
-                    IData.CallbacksOnSent = TData.item.callbacks_on_sent;
-                    IData.CallbacksOnDelivered = TData.item.callbacks_on_delivered;
-                    IData.CallbacksOnFailed = TData.item.callbacks_on_failed;
-                    IData.CallbacksOnOpen = TData.item.callbacks_on_open;
-                    IData.CallbacksOnClick = TData.item.callbacks_on_click;
-                    IData.CallbacksBouncedEnabled = TData.item.callbacks_bounced_enabled;
-                    IData.CallbacksOnBouncedAction = TData.item.callbacks_on_bounced;
-                    IData.CallbacksOnBouncedURL = TData.item.callbacks_on_bounced_url;
-                    IData.CallbacksOInBouncedEmail = TData.item.callbacks_on_bounced_email;
-                    IData.TrackOpens = TData.item.track_opens;
-                    IData.TrackLinks = TData.item.track_links;
-                    IData.GroupBySubject = TData.item.group_by_subject;
-                    IData.UsageReport = TData.item.usage_report;
-                    IData.Notifications = TData.item.notifications;
+                    setting.ID = reply.item.id;
+                    setting.CallbacksEnabled = reply.item.callbacks_enabled;
+                    setting.CallbackURL = reply.item.callbacks_url;
+                    setting.CallbacksOnSent = reply.item.callbacks_on_sent;
+                    setting.CallbacksOnDelivered = reply.item.callbacks_on_delivered;
+                    setting.CallbacksOnFailed = reply.item.callbacks_on_failed;
+                    setting.CallbacksOnOpen = reply.item.callbacks_on_open;
+                    setting.CallbacksOnClick = reply.item.callbacks_on_click;
+                    setting.CallbacksBouncedEnabled = reply.item.callbacks_bounced_enabled;
+                    setting.CallbacksOnBouncedAction = reply.item.callbacks_on_bounced;
+                    setting.CallbacksOnBouncedURL = reply.item.callbacks_on_bounced_url;
+                    setting.CallbacksOInBouncedEmail = reply.item.callbacks_on_bounced_email;
+                    setting.TrackOpens = reply.item.track_opens;
+                    setting.TrackLinks = reply.item.track_links;
+                    setting.GroupBySubject = reply.item.group_by_subject;
+                    setting.UsageReport = reply.item.usage_report;
+                    setting.Notifications = reply.item.notifications;
 
                     // Set only after every field was read; if any read throws, the entry keeps the
                     // fields read so far and is marked Error instead.
-                    IData.TransactionStatus = "Successful"; 
-                    ReturnData.Add(IData);
+                    setting.TransactionStatus = "Successful"; 
+                    ReturnData.Add(setting);
 
 
                 }
                 catch
                 {
 
-                    IData.TransactionStatus = "Error"; 
-                    ReturnData.Add(IData);
+                    setting.TransactionStatus = "Error"; 
+                    ReturnData.Add(setting);
                 }
 
 
@@ -177,33 +177,33 @@ namespace ZenteRio.Transactional
                 // No query parameters are sent; the empty dictionary only fills the argument.
                 string json = REST.Get(RequestURL, Username, Password, "", parameters, "JSON");
 
-                dynamic TData = JsonConvert.DeserializeObject(json);
+                dynamic reply = JsonConvert.DeserializeObject(json);
 
 
-                Settings IData = new Settings();
+                Settings setting = new Settings();
                 ReturnData = new List<Settings>();
                 try
                 {
 
-                    IData.ID = TData.item.tsetting_id; 
-                    IData.CustomerID = TData.item.tsetting_customer_id;
-                    IData.CallbacksEnabled = TData.item.tsetting_callbacks_enabled;
-                    IData.CallbackURL = TData.item.tsetting_callbacks_url;
-                    IData.CallbacksOnSent = TData.item.tsetting_callbacks_on_sent;
-                    IData.CallbacksOnFailed = TData.item.tsetting_callbacks_on_failed;
-                    IData.CallbacksOnOpen = TData.item.tsetting_callbacks_on_open;
-                    IData.CallbacksOnClick = TData.item.tsetting_callbacks_on_click;
-                    IData.CallbacksBouncedEnabled = TData.item.tsetting_callbacks_bounced_enabled;
-                    IData.CallbacksOnBouncedAction = TData.item.tsetting_callbacks_on_bounced;
-                    IData.CallbacksOnBouncedURL = TData.item.tsetting_callbacks_on_bounced_url;
-                    IData.CallbacksOInBouncedEmail = TData.item.tsetting_callbacks_on_bounced_email;
-                    IData.TrackOpens = TData.item.tsetting_track_opens;
-                    IData.TrackLinks = TData.item.tsetting_track_links;
+                    setting.ID = reply.item.tsetting_id; 
+                    setting.CustomerID = reply.item.tsetting_customer_id;
+                    setting.CallbacksEnabled = reply.item.tsetting_callbacks_enabled;
+                    setting.CallbackURL = reply.item.tsetting_callbacks_url;
+                    setting.CallbacksOnSent = reply.item.tsetting_callbacks_on_sent;
+                    setting.CallbacksOnFailed = reply.item.tsetting_callbacks_on_failed;
+                    setting.CallbacksOnOpen = reply.item.tsetting_callbacks_on_open;
+                    setting.CallbacksOnClick = reply.item.tsetting_callbacks_on_click;
+                    setting.CallbacksBouncedEnabled = reply.item.tsetting_callbacks_bounced_enabled;
+                    setting.CallbacksOnBouncedAction = reply.item.tsetting_callbacks_on_bounced;
+                    setting.CallbacksOnBouncedURL = reply.item.tsetting_callbacks_on_bounced_url;
+                    setting.CallbacksOInBouncedEmail = reply.item.tsetting_callbacks_on_bounced_email;
+                    setting.TrackOpens = reply.item.tsetting_track_opens;
+                    setting.TrackLinks = reply.item.tsetting_track_links;
 
-                    IData.TransactionStatus = "Successful";
+                    setting.TransactionStatus = "Successful";
 
 
-                    ReturnData.Add(IData);
+                    ReturnData.Add(setting);
  
 
                 }
@@ -214,11 +214,11 @@ namespace ZenteRio.Transactional
                     // object for code, message and additional detail.
                     try
                     {
-                        IData.TransactionStatusCode = TData.error.code;
-                        IData.TransactionStatus = TData.error.message;
-                        IData.TransactionStatusAdditional = TData.error.additional;
+                        setting.TransactionStatusCode = reply.error.code;
+                        setting.TransactionStatus = reply.error.message;
+                        setting.TransactionStatusAdditional = reply.error.additional;
 
-                        ReturnData.Add(IData);
+                        ReturnData.Add(setting);
                     }
                     catch {  }
                 }
