@@ -89,24 +89,24 @@ namespace ZenteRio.ListContacts
             if (MobileStatus != StatusValues.NA) postValues.Add("mobile_status", MobileStatus);
 
             string ret = REST.Post(RequestURL, Username, Password, ListID.ToString(), postValues, "JSON");
-            dynamic any = JsonConvert.DeserializeObject(ret);
-            ListContacts lb = new ListContacts();
+            dynamic reply = JsonConvert.DeserializeObject(ret);
+            ListContacts subscription = new ListContacts();
             ReturnData = new List<ListContacts>();
             // The success shape is tried first, then the error object. If the body fits neither,
             // ReturnData stays empty and the raw response is still returned.
             try
             {
-                lb.TransactionStatus = any.value.ToString();
-                ReturnData.Add(lb);
+                subscription.TransactionStatus = reply.value.ToString();
+                ReturnData.Add(subscription);
             }
             catch
             {
                 try
                 {
-                    lb.TransactionStatusCode = Convert.ToString(any.error.code);
-                    lb.TransactionStatus = Convert.ToString(any.error.message);
-                    lb.TransactionStatusAdditional = Convert.ToString(any.error.additional);
-                    ReturnData.Add(lb);
+                    subscription.TransactionStatusCode = Convert.ToString(reply.error.code);
+                    subscription.TransactionStatus = Convert.ToString(reply.error.message);
+                    subscription.TransactionStatusAdditional = Convert.ToString(reply.error.additional);
+                    ReturnData.Add(subscription);
                 }
                 catch
                 {
@@ -144,22 +144,22 @@ namespace ZenteRio.ListContacts
             postValues.Add("mobile_status", "unsubscribed");
 
             string ret = REST.Post(RequestURL, Username, Password, ListID.ToString(), postValues, "JSON");
-            dynamic any = JsonConvert.DeserializeObject(ret);
-            ListContacts lb = new ListContacts();
+            dynamic reply = JsonConvert.DeserializeObject(ret);
+            ListContacts subscription = new ListContacts();
             ReturnData = new List<ListContacts>();
             try
             {
-                lb.TransactionStatus = any.value.ToString();
-                ReturnData.Add(lb);
+                subscription.TransactionStatus = reply.value.ToString();
+                ReturnData.Add(subscription);
             }
             catch
             {
                 try
                 {
-                    lb.TransactionStatusCode = Convert.ToString(any.error.code);
-                    lb.TransactionStatus = Convert.ToString(any.error.message);
-                    lb.TransactionStatusAdditional = Convert.ToString(any.error.additional);
-                    ReturnData.Add(lb);
+                    subscription.TransactionStatusCode = Convert.ToString(reply.error.code);
+                    subscription.TransactionStatus = Convert.ToString(reply.error.message);
+                    subscription.TransactionStatusAdditional = Convert.ToString(reply.error.additional);
+                    ReturnData.Add(subscription);
                 }
                 catch
                 {
@@ -193,38 +193,38 @@ namespace ZenteRio.ListContacts
             lstCollection.Add(ContactID);
 
             string ret = REST.Get(RequestURL, Username, Password, lstCollection, "JSON");
-            dynamic any = JsonConvert.DeserializeObject(ret);
-            ListContacts lb = new ListContacts();
+            dynamic reply = JsonConvert.DeserializeObject(ret);
+            ListContacts subscription = new ListContacts();
             ReturnData = new List<ListContacts>();
             try
             {
-                lb.ListID = any.item.list_id;
-                lb.ContactID = any.item.contact_id;
-                lb.CreateDate = any.item.date_create;
-                lb.DateOptIn = any.item.date_opt_in;
-                lb.DateOptInRequest = any.item.date_opt_in_request;
-                lb.EmailStatus = any.item.email_status;
+                subscription.ListID = reply.item.list_id;
+                subscription.ContactID = reply.item.contact_id;
+                subscription.CreateDate = reply.item.date_create;
+                subscription.DateOptIn = reply.item.date_opt_in;
+                subscription.DateOptInRequest = reply.item.date_opt_in_request;
+                subscription.EmailStatus = reply.item.email_status;
                 // Mobile status is read in its own try, so a failure here does not discard the
                 // rest of the item.
                 try
                 {
-                    lb.MobileStatus = any.item.mobile_status;
+                    subscription.MobileStatus = reply.item.mobile_status;
                 }
                 catch { }
-                lb.EmailUnsubscribeDate = any.item.email_unsubscribed_date;
-                lb.MobileUnsubscribeDate = any.item.mobile_unsubscribed_date;
-                lb.EmailUnsubscribedReason = any.item.email_unsubscribed_reason;
-                lb.TransactionStatus = "Success";
-                ReturnData.Add(lb);
+                subscription.EmailUnsubscribeDate = reply.item.email_unsubscribed_date;
+                subscription.MobileUnsubscribeDate = reply.item.mobile_unsubscribed_date;
+                subscription.EmailUnsubscribedReason = reply.item.email_unsubscribed_reason;
+                subscription.TransactionStatus = "Success";
+                ReturnData.Add(subscription);
             }
             catch
             {
                 try
                 {
-                    lb.TransactionStatusCode = Convert.ToString(any.error.code);
-                    lb.TransactionStatus = Convert.ToString(any.error.message);
-                    lb.TransactionStatusAdditional = Convert.ToString(any.error.additional);
-                    ReturnData.Add(lb);
+                    subscription.TransactionStatusCode = Convert.ToString(reply.error.code);
+                    subscription.TransactionStatus = Convert.ToString(reply.error.message);
+                    subscription.TransactionStatusAdditional = Convert.ToString(reply.error.additional);
+                    ReturnData.Add(subscription);
                 }
                 catch
                 {
@@ -302,37 +302,37 @@ namespace ZenteRio.ListContacts
 
             for (int i = 0; i < values.Count; i++)
             {
-                ListContacts lb = new ListContacts();
+                ListContacts subscription = new ListContacts();
                 // A record that fails any cast or lookup is skipped without notice. The record
                 // count in ReturnData can therefore be lower than the response's.
                 try
                 {
-                    lb.ListID = (int)o["collection"][i]["data"]["list_id"];
-                    lb.ContactID = (int)o["collection"][i]["data"]["contact_id"];
-                    lb.CreateDate = (int)o["collection"][i]["data"]["date_create"];
-                    lb.DateOptIn = (int)o["collection"][i]["data"]["date_opt_in"];
-                    lb.DateOptInRequest = (int)o["collection"][i]["data"]["date_opt_in_request"];
+                    subscription.ListID = (int)o["collection"][i]["data"]["list_id"];
+                    subscription.ContactID = (int)o["collection"][i]["data"]["contact_id"];
+                    subscription.CreateDate = (int)o["collection"][i]["data"]["date_create"];
+                    subscription.DateOptIn = (int)o["collection"][i]["data"]["date_opt_in"];
+                    subscription.DateOptInRequest = (int)o["collection"][i]["data"]["date_opt_in_request"];
                     StatusValues tryParse;
                     // Enum.TryParse is case-sensitive here and the enum names are lowercase, so
                     // the status text is lowered before parsing.
                     if (Enum.TryParse(o["collection"][i]["data"]["email_status"].ToString().ToLower(),
                                      out tryParse))
                     {
-                        lb.EmailStatus = tryParse;
+                        subscription.EmailStatus = tryParse;
                     }
                     if (Enum.TryParse(o["collection"][i]["data"]["mobile_status"].ToString().ToLower(),
                                      out tryParse))
                     {
-                        lb.MobileStatus = tryParse;
+                        subscription.MobileStatus = tryParse;
                     }
 
                     // A contact that was never unsubscribed has null dates here.
-                    lb.EmailUnsubscribeDate = (int?)o["collection"][i]["data"]["email_unsubscribed_date"];
-                    lb.MobileUnsubscribeDate = (int?)o["collection"][i]["data"]["mobile_unsubscribed_date"];
-                    lb.EmailUnsubscribedReason = (string)o["collection"][i]["data"]["email_unsubscribed_reason"];
+                    subscription.EmailUnsubscribeDate = (int?)o["collection"][i]["data"]["email_unsubscribed_date"];
+                    subscription.MobileUnsubscribeDate = (int?)o["collection"][i]["data"]["mobile_unsubscribed_date"];
+                    subscription.EmailUnsubscribedReason = (string)o["collection"][i]["data"]["email_unsubscribed_reason"];
 
-                    lb.TransactionStatus = "Success";
-                    ReturnData.Add(lb);
+                    subscription.TransactionStatus = "Success";
+                    ReturnData.Add(subscription);
                 }
                 catch { }
             }
@@ -351,8 +351,8 @@ namespace ZenteRio.ListContacts
             // Each contact is keyed by a 1-based counter. Two contacts give
             // {"subscriptions":{"1":{...},"2":{...}}}.
             int counter =1;
-            StringBuilder outterJson = new StringBuilder();
-            outterJson.Append("{\"subscriptions\":{");
+            StringBuilder outerJson = new StringBuilder();
+            outerJson.Append("{\"subscriptions\":{");
             foreach (ListContacts ls in ContactsBatch)
             {
                 StringBuilder builder = new StringBuilder();
@@ -368,21 +368,21 @@ namespace ZenteRio.ListContacts
                 if (ls.EmailStatus != StatusValues.NA) builder.Append(",\"email_status\":\"" + ls.EmailStatus.ToString() + "\"");
                 if (ls.MobileStatus != StatusValues.NA) builder.Append(",\"mobile_status\":\"" + ls.MobileStatus.ToString() + "\"");
                 builder.Append("},");
-                outterJson.Append(builder.ToString());
+                outerJson.Append(builder.ToString());
                 counter++;
             }
 
             // Every entry ends with a comma, so the last one is trimmed before closing. With an
             // empty batch this yields {"subscriptions":{}}.
-            string roughString = outterJson.ToString().TrimEnd(',');
+            string roughString = outerJson.ToString().TrimEnd(',');
 
-            outterJson = new StringBuilder();
-            outterJson.Append(roughString);
-            outterJson.Append("}}");
+            outerJson = new StringBuilder();
+            outerJson.Append(roughString);
+            outerJson.Append("}}");
 
             // The payload goes as JSON but the response is requested as XML, unlike the other
             // calls.
-            string ret = REST.PostWithJson(RequestURL, Username, Password, outterJson.ToString(),"XML");
+            string ret = REST.PostWithJson(RequestURL, Username, Password, outerJson.ToString(),"XML");
             return ret;
         }
 
@@ -405,8 +405,8 @@ namespace ZenteRio.ListContacts
             subscriptionsFilePath = "";
             try
             {
-                dynamic any = JsonConvert.DeserializeObject(ret);
-                subscriptionsFilePath = any.file;
+                dynamic reply = JsonConvert.DeserializeObject(ret);
+                subscriptionsFilePath = reply.file;
             }
             catch { }
             return ret;

@@ -181,19 +181,19 @@ namespace ZenteRio.Transactional
 
             // Only the parameters that are set are sent, so the server's defaults apply to the
             // rest.
-            Dictionary<string, object> orderbys = new Dictionary<string, object>();
+            Dictionary<string, object> parameters = new Dictionary<string, object>();
             if (Page != null)
             {
-                orderbys.Add("page", Page);
+                parameters.Add("page", Page);
             }
             if (!string.IsNullOrEmpty(GroupName))
             {
-                orderbys.Add("search", GroupName);
+                parameters.Add("search", GroupName);
             }
             if (Limit != null)
             {
                 // Limit is sent as "count".
-                orderbys.Add("count", Limit);
+                parameters.Add("count", Limit);
             }
             if (OrderBy.Count > 0)
             {
@@ -201,12 +201,12 @@ namespace ZenteRio.Transactional
                 // sort column is sent per call.
                 foreach (var item in OrderBy)
                 {
-                    orderbys.TryAdd("order", item.Key);
+                    parameters.TryAdd("order", item.Key);
                     // The enum name is lower-cased, so DESC is sent as "desc".
-                    orderbys.TryAdd("direction", item.Value.ToString().ToLower());
+                    parameters.TryAdd("direction", item.Value.ToString().ToLower());
                 }
             }
-            var rData = REST.Get(RequestURL, Username, Password, "", orderbys, "JSON");
+            var rData = REST.Get(RequestURL, Username, Password, "", parameters, "JSON");
 
 
             // JObject.Parse and the JArray cast run outside the try, so a reply that is not a JSON
