@@ -133,8 +133,7 @@ namespace ZenteRio.Lists
 
                     #region Settings
 
-                    // NA means "omit". Only explicit Yes or No values are sent to the
-                    // service.
+                    // NA means "omit"; only explicit Yes or No values are sent to the service.
                     if (ListNotifyOwnerOnEmailSubscribe != YesNoValue.NA)
                     {
                         dataparams.Add("notify_owner_on_list_subscribe", ListNotifyOwnerOnEmailSubscribe);
